@@ -1,0 +1,10 @@
+#!/usr/bin/env bash
+# Builds the solution, starts the services, runs every test (under Xvfb for the window helpers) and stops
+# what it started.
+set -euo pipefail
+root=$(cd "$(dirname "$0")/.." && pwd)
+cd "$root"
+dotnet build BrameLix.sln -nologo -v q
+scripts/services.sh start
+trap 'scripts/services.sh stop' EXIT
+xvfb-run -a dotnet test tests/BrameLix.Tests/BrameLix.Tests.csproj --no-build -nologo "$@"
