@@ -8,7 +8,7 @@ CREATE TABLE usuarios_companias (id_usuario int NOT NULL, id_compania int NOT NU
   id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL, PRIMARY KEY (id_usuario, id_compania));
 CREATE TABLE usuarios_sucursales (id_usuario int NOT NULL, id_compania int NOT NULL, id_sucursal int NOT NULL,
   id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL, PRIMARY KEY (id_usuario, id_compania, id_sucursal));
-CREATE TABLE usuarios_contratos (id_usuario int NOT NULL, id_contrato int NOT NULL,
+CREATE TABLE usuarios_contratos (id_usuario int NOT NULL, id_contrato int NOT NULL, id_compania int NULL,
   id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL, PRIMARY KEY (id_usuario, id_contrato));
 CREATE TABLE usuarios_funcionalidades (id_usuario int NOT NULL, id_funcionalidad int NOT NULL,
   id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL, PRIMARY KEY (id_usuario, id_funcionalidad));
@@ -235,6 +235,8 @@ CREATE TABLE cfd_cp_Autotransporte (id_autotransporte int NOT NULL PRIMARY KEY, 
   NumPermisoSCT varchar(50), ConfigVeh varchar(20), PlacaVM varchar(20), AnioVehVM varchar(10), AseguraRespCivil varchar(255),
   PolizaRespCivil varchar(50), AseguraMedAmbiente varchar(255), PolizaMedAmbiente varchar(50), AseguraCarga varchar(255),
   PolizaCarga varchar(50), PrimaSeguro varchar(50), KEY (id_cp, id_merc));
+CREATE TABLE cfd_cp_TMContenedor (id_cp int NOT NULL, id_merc int NOT NULL, id_transportemaritimo int NOT NULL, MatriculaContenedor varchar(20),
+  TipoContenedor varchar(10), NumPrecinto varchar(50), KEY (id_cp));
 CREATE TABLE cfd_cp_TransporteMaritimo (id_cp int NOT NULL, id_merc int NOT NULL, id_transportemaritimo int NOT NULL, PermSCT varchar(20),
   NumPermisoSCT varchar(50), NombreAseg varchar(255), NumPolizaSeguro varchar(50), TipoEmbarcacion varchar(20), Matricula varchar(50),
   NumeroOMI varchar(50), AnioEmbarcacion int, NombreEmbarc varchar(255), NacionalidadEmbarc varchar(10), UnidadesDeArqBruto decimal(18,6),

@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using BrameLix.BRL;
+using BrameLix.DAL;
+using Xunit;
+
+namespace BrameLix.Tests
+{
+    // Catálogos de carta porte: figuras de transporte, autotransportes y sus seguros.
+    [Collection("BRL")]
+    public class BRLCartaPorteTests
+    {
+        public BRLCartaPorteTests()
+        {
+            BD.Sql("delete from c_TipoFigura where Clave like 'BRL%'", "delete from c_AutoTransporte where Clave like 'BRL%'",
+                   "delete from c_Seguros where Aseg like 'BRL %'");
+        }
+
+        [Fact]
+        public void FiguraSeGrabaYSeListaPorTipo_RFCMalFormadoSeRechaza()
+        {
+            using (DAConexion cnx = BD.Cnx())
+            {
+                Figuras operador = new Figuras { Clave = "BRL-OP1", Nombre = "Juan Pérez", RFC = "PEJJ800101AB1", NumeroLicencia = "LIC123", IdTipoFigura = Figuras.TipoFigura.Operador, CodigoPostal = "72000" };
+                Assert.True(operador.Insertar(cnx), operador.MensajesSistema.ObtenerStringMensajes());
+                Figuras leida = new Figuras { IdFigura = operador.IdFigura };
+                Assert.True(leida.Consultar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("LIC123", leida.NumeroLicencia);
+                Assert.Contains(new FigurasSelector().ObtenerLista(cnx, Figuras.TipoFigura.Operador), f => f.IdFigura == operador.IdFigura);
+
+                Figuras mala = new Figuras { Clave = "BRL-OP2", Nombre = "Sin RFC", RFC = "123", IdTipoFigura = Figuras.TipoFigura.Propietario };
+                Assert.False(mala.Insertar(cnx));
+                Assert.Equal("El RFC no tiene el formato correcto", mala.MensajesSistema.UltimoMensaje());
+                Assert.Equal(0, BD.Cuenta("c_TipoFigura", "Clave = 'BRL-OP2'"));
+            }
+        }
+
+        [Fact]
+        public void AutotransporteConSusSegurosSeGraba_ClaveRepetidaSeRechaza()
+        {
+            using (DAConexion cnx = BD.Cnx())
+            {
+                Autotransportes camion = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0001", Clave = "BRL-T1", ConfiguracionVehicular = "C2", Placa = "ABC1234", Año = "2020", Habilitado = "1" };
+                camion.Seguros.Add(new AutotransporteSeguros { IdTipoSeguro = AutotransporteSeguros.TipoSeguro.RespCivil, Aseguradora = "BRL Seguros", Poliza = "RC-1", PrimaSeguro = "1500" });
+                camion.Seguros.Add(new AutotransporteSeguros { IdTipoSeguro = AutotransporteSeguros.TipoSeguro.Carga, Aseguradora = "BRL Seguros", Poliza = "CA-1", PrimaSeguro = "900" });
+                Assert.True(camion.Insertar(cnx), camion.MensajesSistema.ObtenerStringMensajes());
+                string idRC = BD.Valor("select idSegRC from c_AutoTransporte where Clave = 'BRL-T1'");
+                Assert.Equal("", BD.Valor("select idSegMA from c_AutoTransporte where Clave = 'BRL-T1'"));
+                AutotransporteSeguros seguro = new AutotransporteSeguros { IdSeguro = idRC };
+                Assert.True(seguro.Consultar(cnx), seguro.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("RC-1", seguro.Registros.Single().Poliza);
+                Assert.Equal("ABC1234", new AutotransportesSelector().ObtenerLista(cnx, camion.IdAutotransporte).Single().Placa);
+
+                Autotransportes repetido = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0002", Clave = "BRL-T1", Placa = "XYZ9876", Año = "2021", Habilitado = "1" };
+                Assert.False(repetido.Insertar(cnx));
+                Assert.Equal("Ya se registró un Autotransporte con la clave BRL-T1 y Numero Permiso SCT ", repetido.MensajesSistema.UltimoMensaje());
+                AutotransporteSeguros inexistente = new AutotransporteSeguros { IdSeguro = "999999" };
+                Assert.False(inexistente.Consultar(cnx));
+                Assert.Equal("No se encontraron registros para el IdSeguro 999999", inexistente.MensajesSistema.UltimoMensaje());
+            }
+        }
+    }
+}
