@@ -4,6 +4,8 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 cd "$root"
+# paths the code joins with backslashes stay as they are
+export MONO_IOMAP=all
 dotnet build BrameLix.sln -nologo -v q
 scripts/services.sh start
 trap 'scripts/services.sh stop' EXIT
