@@ -1,7 +1,7 @@
 using BrameLix.BRL;
 using BrameLix.DAL;
 using Newtonsoft.Json;
-using belrera.Entities;
+using softv.Entities;
 using System;
 using System.Configuration;
 using System.Data;

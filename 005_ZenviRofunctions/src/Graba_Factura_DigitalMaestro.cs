@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using softv.BLL;
 using System.IO;
 using softv.Entities;
 using System.Configuration;
@@ -209,7 +208,7 @@ namespace ZenviRo.functions
 
 
 
-                    var conexion = new DAConexion("HL", "sa", "<password>");
+                    var conexion = new DAConexion("HL", "sa", "sa");
 
 
 

@@ -13,7 +13,6 @@ using BrameLix;
 using BrameLix.BRL;
 using softv.BRL;
 using BrameLix.DAL;
-using commonTools.helper;
 
 namespace ZenviRo.functions
 {
