@@ -8,7 +8,7 @@ run="$root/.run"
 mkdir -p "$run/mail" "$run/pac"
 
 exe() { # newest build of a stand-in: the solution's bin/ or $ARTIFACTS
-  ls -t "$root"/stubs/*/bin/*/"$1.exe" ${ARTIFACTS:+"$ARTIFACTS"/bin/*/*/"$1.exe"} 2>/dev/null | head -1
+  ls -t "$root"/stubs/*/bin/*/"$1.exe" ${ARTIFACTS:+"$ARTIFACTS"/bin/*/*/"$1.exe"} 2>/dev/null | head -1 || true
 }
 wait_port() { for _ in $(seq 1 100); do (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; return 1; }
 launch() { # name port args...

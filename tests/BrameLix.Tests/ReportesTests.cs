@@ -160,6 +160,7 @@ namespace BrameLix.Tests
                 Sql(cnx, "insert into cfd_impuestos_traslados (id_cfd, id_registro_traslado, impuesto, tasa, importe, id_usr, f_r, f_m) values (970301, 1, 'IVA', 16, 16, 1, @f, @f), (970302, 1, 'IVA', 16, 16, 1, @f, @f), (970302, 2, 'IEPS', 8, 8, 1, @f, @f)", "f", f);
                 Sql(cnx, "insert into cfd_conceptos_aduanas (id_cfd, id_registro_concepto, id_registro_aduana, numero, fecha, aduana, id_usr, f_r, f_m) values (970301, 1, 1, '4567', '2026-03-02', 'MANZANILLO', 1, @f, @f), (970301, 1, 2, '123', '2026-03-01', 'VERACRUZ', 1, @f, @f)", "f", f);
 
+                System.IO.Directory.CreateDirectory(DAVariablesSistema.RutaArchivosReportesMensuales);
                 ReporteMensual reporte = new ReporteMensual();
                 string archivo;
                 Assert.True(reporte.GenerarReporteMensual(cnx, "9702", new DateTime(2026, 3, 1), new DateTime(2026, 3, 31, 23, 59, 59), out archivo, false), reporte.MensajesSistema.ObtenerStringMensajes());
