@@ -9,4 +9,7 @@ export MONO_IOMAP=all
 dotnet build BrameLix.sln -nologo -v q
 scripts/services.sh start
 trap 'scripts/services.sh stop' EXIT
-xvfb-run -a dotnet test tests/BrameLix.Tests/BrameLix.Tests.csproj --no-build -nologo "$@"
+log="$root/.run/test.log"
+xvfb-run -a dotnet test tests/BrameLix.Tests/BrameLix.Tests.csproj --no-build -nologo "$@" | tee "$log"
+# the summary as a plain closing line
+sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' "$log" | tail -1
