@@ -317,7 +317,7 @@ namespace BrameLix.DAL
 
     private DbDataAdapter CrearDbDataAdapter()
     {
-      DbProviderFactory dpf = DbProviderFactories.GetFactory(DAVariablesSistema.ProviderName(servicio));
+      DbProviderFactory dpf = DbProviderFactories.GetFactory(dbCon);
       DbDataAdapter dbDa = dpf.CreateDataAdapter();
       return dbDa;
     }

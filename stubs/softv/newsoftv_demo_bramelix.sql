@@ -45,10 +45,10 @@ INSERT INTO BrameLix.cfd_emisor (id_cfd, rfc, nombre, calle, numero_exterior, co
 INSERT INTO BrameLix.cfd_receptor (id_cfd, rfc, nombre, calle, numero_exterior, colonia, municipio, estado, pais, codigo_postal, regimen_fiscal, UsoCFDI, id_usr, f_r, f_m)
   SELECT t.id_cfd, 'CACX7605101P8', 'XOCHITL CASAS CHAVEZ', 'Juarez', '5', 'Centro', 'San Pedro', 'Nuevo Leon', 'Mexico', '66230', '612',
     IF(t.tipo = 'P', 'CP01', 'G03'), 1, t.fecha, t.fecha FROM Timbradas t;
-INSERT INTO BrameLix.cfd_conceptos (id_cfd, id_registro_concepto, cantidad, descripcion, valor_unitario, importe, trasladar_iva, tasa_iva, importe_ivatras,
+INSERT INTO BrameLix.cfd_conceptos (id_cfd, id_registro_concepto, cantidad, descripcion, valor_unitario, importe, descuento, trasladar_iva, tasa_iva, importe_ivatras,
   id_ClaveProdServ, id_unidad_medida, ObjetoImp, id_usr, f_r, f_m)
   SELECT t.id_cfd, 1, 1, CASE t.tipo WHEN 'E' THEN 'Bonificacion por falla en el servicio' WHEN 'P' THEN 'Pago' ELSE 'Servicios del mes' END,
-    t.sub, t.sub, IF(t.iva > 0, 1, 0), IF(t.iva > 0, 16, 0), t.iva, IF(t.tipo = 'I', '81112101', '84111506'), IF(t.tipo = 'I', 'E48', 'ACT'),
+    t.sub, t.sub, 0, IF(t.iva > 0, 1, 0), IF(t.iva > 0, 16, 0), t.iva, IF(t.tipo = 'I', '81112101', '84111506'), IF(t.tipo = 'I', 'E48', 'ACT'),
     IF(t.tipo = 'P', '01', '02'), 1, t.fecha, t.fecha FROM Timbradas t;
 INSERT INTO BrameLix.cfd_impuestos (id_cfd, total_impuestos_retenidos, total_impuestos_trasladados, id_usr, f_r, f_m)
   SELECT t.id_cfd, 0, t.iva + t.ieps, 1, t.fecha, t.fecha FROM Timbradas t;

@@ -16,6 +16,8 @@ namespace BrameLix.Tests
         {
             using (DAConexion cnx = Cnx())
                 Assert.Equal("1", cnx.IdUsuario);
+            using (DAConexion login = new DAConexion("Efac", "sa", "sa"))
+                Assert.Equal("1", login.IdUsuario);
             Exception ex = Assert.Throws<Exception>(() => new DAConexion("HL", "sa", "otra"));
             Assert.Equal("El Usuario o Clave de Acceso proporcionados no son correctos", ex.Message);
         }
@@ -31,6 +33,18 @@ namespace BrameLix.Tests
                 Exception ex = Assert.Throws<Exception>(() => DAUtileriasSQL.ObtenerParametro(cnx, "905", "0", "NoExiste"));
                 Assert.Equal("Parámetro NoExiste no fue encontrado", ex.Message);
                 Assert.Equal("sa", lector["usuario"]);
+            }
+        }
+
+        [Fact]
+        public void ConexionPorProveedorYCadenaLlenaTablas()
+        {
+            using (DAConexion cnx = new DAConexion("System.Data.SqlClient", DAVariablesSistema.ConnectionString("HL")))
+            {
+                Assert.Equal("sa", cnx.CrearDataTable("select usuario from usuarios where id_usuario = 1").Rows[0]["usuario"]);
+                var tabla = new System.Data.DataTable();
+                cnx.LlenarDataTable("select id_usuario from usuarios where usuario = 'sa'", tabla);
+                Assert.Equal(1, Convert.ToInt32(tabla.Rows[0][0]));
             }
         }
 

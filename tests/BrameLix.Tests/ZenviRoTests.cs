@@ -4,6 +4,8 @@ using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using BrameLix.BRL;
+using BrameLix.DAL;
 using softv.Entities;
 using Xunit;
 using ZenviRo.functions;
@@ -75,6 +77,20 @@ namespace BrameLix.Tests
 
             Assert.Equal(-1, r.IdResult);
             Assert.Equal("El contrato no tiene datos fiscales", r.Message);
+        }
+
+        [Fact]
+        public void FacturasTimbradasDeLaDemostracionSeConsultanConSusConceptos()
+        {
+            using (var cnx = new DAConexion("HL", "sa", "sa"))
+                for (int id = 1; id <= 6; id++)
+                {
+                    CFD cfd = new CFD();
+                    cfd.IdCFD = id.ToString();
+                    Assert.True(cfd.Consultar(cnx), cfd.MensajesSistema.ObtenerStringMensajes());
+                    Assert.Single(cfd.Conceptos);
+                    Assert.Equal("64000", cfd.LugarExpedicion);
+                }
         }
 
         public static IEnumerable<object[]> Impresiones()
