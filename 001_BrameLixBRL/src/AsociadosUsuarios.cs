@@ -132,14 +132,14 @@ namespace BrameLix.BRL
                         resultado = true;
                         mensajesSistema.RegistrarMensaje("No existe el IdAsociado: " + IdAsociado + " en la tabla de asociados.");
                     }
-                    if (!DAUtileriasSQL.ExisteRegistro(cnx, "Usuario", "id_usuario = " + DAUtileriasSQL.NumeroParaSQL(IdUsuario)))
+                    if (!DAUtileriasSQL.ExisteRegistro(cnx, "usuarios", "id_usuario = " + DAUtileriasSQL.NumeroParaSQL(IdUsuario)))
                     {
                         resultado = true;
                         mensajesSistema.RegistrarMensaje("No existe el IdUsuario: " + IdUsuario + " en la tabla de usuarios. ");
                     }
                     // This table lives in a different database, so the connection must be able to
                     // see it.
-                    if (!DAUtileriasSQL.ExisteRegistro(cnx, "Efac_Login.dboUsuario", "id_usuario = " + DAUtileriasSQL.NumeroParaSQL(IdUsuarioLogin)))
+                    if (!DAUtileriasSQL.ExisteRegistro(cnx, "Efac_login.dbo.usuarios", "id_usuario = " + DAUtileriasSQL.NumeroParaSQL(IdUsuarioLogin)))
                     {
                         resultado = true;
                         mensajesSistema.RegistrarMensaje("No existe el IdUsuarioLogin: " + IdUsuarioLogin + " en la tabla de Efac_Login. ");

@@ -166,9 +166,7 @@ namespace BrameLix.BRL
             {
                 cnxTransaccion = cnx.BeginTransaction();
                 cmdSQL  = " update   cfd_regimenes_fiscales set";
-                // regimen is written with NumeroParaSQL here, while Insertar writes it with
-                // CadenaParaSQL.
-                cmdSQL += "          regimen              = " + DAUtileriasSQL.NumeroParaSQL(Regimen) + ",";
+                cmdSQL += "          regimen              = " + DAUtileriasSQL.CadenaParaSQL(Regimen) + ",";
                 cmdSQL += "          id_usr                = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) + ",";
                 cmdSQL += "          f_m                   = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now);
                 cmdSQL += " where    id_cfd                = " + DAUtileriasSQL.NumeroParaSQL(IdCFD);

@@ -842,7 +842,7 @@ namespace BrameLix.BRL
         "          PFX                         = " + DAUtileriasSQL.CadenaParaSQL(PFX) + "," +
         "          numero_certificado          = " + DAUtileriasSQL.CadenaParaSQL(NumeroCertificado) + ", " +
         "          serie                       = " + DAUtileriasSQL.CadenaParaSQL(Serie) + ", " +
-        "          siguiente_folio             = " + DAUtileriasSQL.NumeroParaSQL(SiguienteFolio) + ", " +
+        "          siguiente_folio             = " + (SiguienteFolio == "" ? "null" : DAUtileriasSQL.NumeroParaSQL(SiguienteFolio)) + ", " +
         "          [KEY]                       = " + DAUtileriasSQL.CadenaParaSQL(KEY) + "," +
         "          password_KEY                = " + DAUtileriasSQL.CadenaParaSQL(ClaveKEY) + ", " +
         "          CER                         = " + DAUtileriasSQL.CadenaParaSQL(CER) + "," +

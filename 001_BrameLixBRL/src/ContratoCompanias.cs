@@ -117,12 +117,10 @@ namespace BrameLix.BRL
             bool error = false;
             try
             {
-                // IdContrato is looked up as id_usuario in the usuarios table. Keep the message in
-                // step with the table being checked.
-                if (!DAUtileriasSQL.ExisteRegistro(cnx, "usuarios", "id_usuario = " + DAUtileriasSQL.NumeroParaSQL(IdContrato)))
+                if (!DAUtileriasSQL.ExisteRegistro(cnx, "contratos", "id_contrato = " + DAUtileriasSQL.NumeroParaSQL(IdContrato)))
                 {
                     error = true;
-                    mensajesSistema.RegistrarMensaje("Id Contrato no existe en la tabla Usuarios");
+                    mensajesSistema.RegistrarMensaje("Id Contrato no existe en la tabla Contratos");
                 }
             }
             catch
@@ -132,8 +130,7 @@ namespace BrameLix.BRL
             }
             try
             {
-                // IdCompania is looked up as id_contrato in the contratos table.
-                if (!DAUtileriasSQL.ExisteRegistro(cnx, "contratos", "id_contrato = " + DAUtileriasSQL.NumeroParaSQL(IdCompania)))
+                if (!DAUtileriasSQL.ExisteRegistro(cnx, "companias", "id_compania = " + DAUtileriasSQL.NumeroParaSQL(IdCompania)))
                 {
                     error = true;
                     mensajesSistema.RegistrarMensaje("Id Compania no existe en la tabla de Compania");

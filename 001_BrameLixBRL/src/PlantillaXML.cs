@@ -219,6 +219,7 @@ namespace BrameLix.BRL
                
                 cmdSQL = " delete plantillas_xml " +
                          " where id_plantilla_xml = " + IdPlantillaXML;
+                cnx.ExecuteNonQuery(cmdSQL);
 
                 if(InicioTransaccion)
                     cnx.CommitTransaction();                    
@@ -250,6 +251,7 @@ namespace BrameLix.BRL
                
                 cmdSQL = " delete plantillas_xml " +
                          " where id_plantilla_xsd_base = " + DAUtileriasSQL.CadenaParaSQL(IdPlantillaXSDBase ?? "");
+                cnx.ExecuteNonQuery(cmdSQL);
 
                 if(InicioTransaccion)
                     cnx.CommitTransaction();                    

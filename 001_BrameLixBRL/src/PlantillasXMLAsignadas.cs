@@ -411,8 +411,8 @@ namespace BrameLix.BRL
                          " from       plantillas_xml_asignadas t1 with(nolock)  " +
                          " inner join plantillas_xml t2            " +
                          " on         t1.id_plantilla_xsd_base  = t2.id_plantilla_xsd_base  " +
-                         " where      id_plantilla_xml          = " + DAUtileriasSQL.NumeroParaSQL(IdPlantillaXML) +
-                         " and             id_plantilla_xsd_base     = " + DAUtileriasSQL.NumeroParaSQL(IdPlantillaXSDBase) +
+                         " where      t1.id_plantilla_xml       = " + DAUtileriasSQL.NumeroParaSQL(IdPlantillaXML) +
+                         " and             t1.id_plantilla_xsd_base  = " + DAUtileriasSQL.NumeroParaSQL(IdPlantillaXSDBase) +
                          " and             fecha_desde               = " + DAUtileriasSQL.FechaHoraParaSQL(FechaDesde);
                             
                 dt = cnx.CrearDataTable(cmdSQL);

@@ -546,8 +546,7 @@ namespace BrameLix.BRL {
                     " and         (fecha_hasta   >= " + DAUtileriasSQL.FechaHoraParaSQL(fecha) + " or " +
                     "              fecha_hasta is null) " +
                     " and          tipo_plantilla = " + ((int)tipoPlantillaXSD).ToString() + " " +
-                    " and          id_sucursal is null " +
-                    " and          fecha_hasta is null";
+                    " and          id_sucursal is null ";
                 dataTable = cnx.CrearDataTable(cmd);
                 foreach (DataRow fila in dataTable.Rows) {
                     registro.IdPlantillaXSD = fila["id_plantilla_xsd"].ToString();

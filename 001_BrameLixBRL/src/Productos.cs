@@ -576,6 +576,7 @@ namespace BrameLix.BRL
                         "            numero_identificacion," +
                         "            descripcion," +
                         "            es_importado," +
+                        "            id_unidad_medida," +
                         "            id_moneda," +
                         "            precio_lista_1," +
                         "            precio_lista_2," +
@@ -611,6 +612,7 @@ namespace BrameLix.BRL
                         "        " + DAUtileriasSQL.CadenaParaSQL(NumeroIdentificacion) + "," +
                         "        " + DAUtileriasSQL.CadenaParaSQL(Descripcion) + "," +
                         "        " + DAUtileriasSQL.NumeroParaSQL(EsImportado) + "," +
+                        "        " + DAUtileriasSQL.CadenaParaSQL(IdUnidadMedida) + "," +
                         "        " + DAUtileriasSQL.NumeroParaSQL(IdMoneda) + "," +
                         "        " + DAUtileriasSQL.NumeroParaSQL(PrecioLista1) + "," +
                         "        " + DAUtileriasSQL.NumeroParaSQL(PrecioLista2) + "," +
@@ -855,8 +857,7 @@ namespace BrameLix.BRL
                     registro.FR = (DateTime)r["f_r"];
                     registro.FM = (DateTime)r["f_m"];
 
-                    // Only IdCompania is copied to the unit-of-measure object here, so its lookup
-                    // uses whatever IdUnidadMedida the object already holds.
+                    registro.UnidadMedida.IdUnidadMedida = registro.IdUnidadMedida;
                     registro.UnidadMedida.IdCompania = registro.IdCompania;
                     registro.UnidadMedida.Consultar(cnx);
 
@@ -875,8 +876,7 @@ namespace BrameLix.BRL
 
         /// <summary>
         /// Same as Consultar, but finds the product by its identification number within the
-        /// company. This variant also loads IdUsr, and it copies IdUnidadMedida to the
-        /// unit-of-measure object before loading it.
+        /// company. This variant also loads IdUsr.
         /// </summary>
         public Boolean ConsultarPorNumeroIdentificacion(DAConexion cnx, String idCompania, String numeroIdentificacion)
         {

@@ -609,7 +609,7 @@ namespace BrameLix.BRL
                       "          ano_aprobacion              = " + (AnoAprobacion == "" ? "null" : DAUtileriasSQL.NumeroParaSQL(AnoAprobacion)) + "," +
                       "          numero_certificado          = " + DAUtileriasSQL.CadenaParaSQL(NumeroCertificado) + "," +                                                                  
                       "          serie                       = " + DAUtileriasSQL.CadenaParaSQL(Serie) + "," +                                    
-                      "          siguiente_folio             = " + DAUtileriasSQL.NumeroParaSQL(SiguienteFolio) + "," +                      
+                      "          siguiente_folio             = " + (SiguienteFolio == "" ? "null" : DAUtileriasSQL.NumeroParaSQL(SiguienteFolio)) + "," +                      
                       "          [KEY]                       = " + DAUtileriasSQL.CadenaParaSQL(KEY) + "," +
                       "          password_KEY                = " + DAUtileriasSQL.CadenaParaSQL(PasswordKEY) + "," +                                                                        
                       "          PFX                         = " + (PFX == "" ? "null" : DAUtileriasSQL.CadenaParaSQL(PFX)) + "," +

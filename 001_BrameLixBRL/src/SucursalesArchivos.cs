@@ -245,6 +245,7 @@ namespace BrameLix.BRL
                       "            id_sucursal,"+
                       "            archivo_KEY,"+
                       "            archivo_CER,"+
+                      "            archivo_PFX,"+
                       "            archivo_formato_factura_rdlc,"+
                       "            archivo_formato_remision_rdlc,"+
                       "            formato_factura_v2,"+
@@ -255,6 +256,7 @@ namespace BrameLix.BRL
                       "        " + DAUtileriasSQL.NumeroParaSQL (IdSucursal) + ", "+
                       "        " + DAUtileriasSQL.ByteArrayToString (ArchivoKEY) + ", "+
                       "        " + DAUtileriasSQL.ByteArrayToString (ArchivoCER) + ", "+
+                      "        " + DAUtileriasSQL.ByteArrayToString (ArchivoPFX) + ", "+
                       "        " + DAUtileriasSQL.ByteArrayToString(ArchivoRdlcV3) + ", "+
                       "        " + DAUtileriasSQL.ByteArrayToString(ArchivoRdlcRemision) + ","+
                       "        " + DAUtileriasSQL.ByteArrayToString(ArchivoRdlcV2) + ","+

@@ -17,7 +17,7 @@ namespace BrameLix.Tests
                    "delete from asociados_cuentas where id_asociado in (select id_asociado from asociados where razon_social like 'BRL %')",
                    "delete from asociados_archivos where id_asociado in (select id_asociado from asociados where razon_social like 'BRL %')",
                    "delete from asociados_usuarios where id_asociado in (select id_asociado from asociados where razon_social like 'BRL %')",
-                   "delete from asociados where razon_social like 'BRL %'");
+                   "delete from asociados where razon_social like 'BRL %'", "delete from Efac_login.dbo.usuarios where usuario = 'brl_portal'");
         }
 
         private static Asociados Cliente(string razonSocial, string rfc)
@@ -68,6 +68,13 @@ namespace BrameLix.Tests
                 AsociadosUsuarios usuario = new AsociadosUsuarios { IdAsociado = cliente.IdAsociado, IdUsuario = "1", IdUsuarioLogin = "1" };
                 Assert.True(usuario.Insertar(cnx), usuario.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(1, BD.Cuenta("asociados_usuarios", "id_asociado = " + cliente.IdAsociado));
+                BD.Sql("insert into Efac_login.dbo.usuarios (base_de_datos, usuario, clave_acceso, nombre, esta_suspendido, id_usr, f_r, f_m) values ('BrameLix', 'brl_portal', 'x', 'Portal', 0, 1, " + BD.Ahora + ", " + BD.Ahora + ")");
+                usuario.IdUsuarioLogin = BD.Valor("select id_usuario from Efac_login.dbo.usuarios where usuario = 'brl_portal'");
+                Assert.True(usuario.Modificar(cnx), usuario.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(usuario.IdUsuarioLogin, BD.Valor("select id_usuario_login from asociados_usuarios where id_asociado = " + cliente.IdAsociado));
+                AsociadosUsuarios sinUsuario = new AsociadosUsuarios { IdAsociado = cliente.IdAsociado, IdUsuario = "999999", IdUsuarioLogin = usuario.IdUsuarioLogin };
+                Assert.False(sinUsuario.Modificar(cnx));
+                Assert.Equal("No existe el IdUsuario: 999999 en la tabla de usuarios. ", sinUsuario.MensajesSistema.UltimoMensaje());
 
                 AsociadosArchivos huerfano = new AsociadosArchivos { IdAsociado = "999999", ArchivoCER = new byte[] { 1 } };
                 Assert.False(huerfano.Insertar(cnx));

@@ -51,7 +51,7 @@ namespace BrameLix.Tests
         public BRLCatalogosTests()
         {
             BD.Compania(Cia);
-            BD.Sql("delete from productos where id_compania = " + Cia, "delete from ProductosCP where id_compania = " + Cia,
+            BD.Sql("delete from productos where id_compania = " + Cia, "delete from ProductosCP where id_compania = " + Cia, "delete from unidades_medida where id_compania = " + Cia,
                    "delete from parametros where id_compania = " + Cia, "delete from bitacora_actualizaciones where codigo_actualizacion like 'PRUEBA%'");
         }
 
@@ -68,8 +68,15 @@ namespace BrameLix.Tests
         {
             using (DAConexion cnx = BD.Cnx())
             {
+                UnidadesDeMedida unidad = new UnidadesDeMedida { IdCompania = Cia.ToString(), Nombre = "Pieza", ClaveUnidad = "H87", Simbolo = "pza", Descripcion = "Pieza" };
+                Assert.True(unidad.Insertar(cnx), unidad.MensajesSistema.ObtenerStringMensajes());
                 Productos producto = Producto("P-001", "Tornillo");
+                producto.IdUnidadMedida = unidad.IdUnidadMedida;
                 Assert.True(producto.Insertar(cnx), producto.MensajesSistema.ObtenerStringMensajes());
+                Productos productoLeido = new Productos();
+                Assert.True(productoLeido.Consultar(cnx, Cia.ToString(), producto.IdProducto), productoLeido.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(unidad.IdUnidadMedida, productoLeido.IdUnidadMedida);
+                Assert.Equal("H87", productoLeido.UnidadMedida.ClaveUnidad);
                 ProductosCP cp = new ProductosCP { id_compania = Cia.ToString(), BienesTransp = "31161500", Peso = "0.5", UnidadPeso = "KGM", MaterialPeligroso = "No" };
                 Assert.True(cp.Insertar(cnx), cp.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(producto.IdProducto, cp.id_producto);

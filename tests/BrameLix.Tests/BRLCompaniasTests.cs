@@ -39,6 +39,10 @@ namespace BrameLix.Tests
                 Sucursales leida = new Sucursales { IdCompania = Cia.ToString(), IdSucursal = "1" };
                 Assert.True(leida.Consultar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal("Matriz", leida.Nombre);
+                // Sin siguiente folio, como se dio de alta.
+                leida.Calle = "Juárez";
+                Assert.True(leida.Modificar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Juárez", BD.Valor("select calle from sucursales where id_compania = " + Cia + " and id_sucursal = 1"));
                 Assert.True(leida.Borrar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(0, BD.Cuenta("sucursales", "id_compania = " + Cia));
 
@@ -55,11 +59,13 @@ namespace BrameLix.Tests
             BD.Sql("insert into sucursales (id_compania, id_sucursal, nombre, id_usr, f_r, f_m) values (" + Cia + ", 1, 'Matriz', 1, " + BD.Ahora + ", " + BD.Ahora + ")");
             using (DAConexion cnx = BD.Cnx())
             {
-                SucursalesArchivos archivos = new SucursalesArchivos { IdCompania = Cia.ToString(), IdSucursal = "1", ArchivoKEY = new byte[] { 1, 2, 3 }, ArchivoCER = new byte[] { 4, 5 } };
+                SucursalesArchivos archivos = new SucursalesArchivos { IdCompania = Cia.ToString(), IdSucursal = "1", ArchivoKEY = new byte[] { 1, 2, 3 }, ArchivoCER = new byte[] { 4, 5 },
+                    ArchivoPFX = new byte[] { 6 } };
                 Assert.True(archivos.Insertar(cnx), archivos.MensajesSistema.ObtenerStringMensajes());
                 SucursalesArchivos leidos = new SucursalesArchivos { IdCompania = Cia.ToString(), IdSucursal = "1" };
                 Assert.True(leidos.Consultar(cnx), leidos.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(new byte[] { 1, 2, 3 }, leidos.ArchivoKEY);
+                Assert.Equal(new byte[] { 6 }, leidos.ArchivoPFX);
 
                 SucursalesArchivos otra = new SucursalesArchivos { IdCompania = Cia.ToString(), IdSucursal = "7" };
                 Assert.False(otra.Insertar(cnx));
@@ -121,24 +127,34 @@ namespace BrameLix.Tests
                 Assert.Equal("1", leido.EsRegimenBase);
                 Assert.True(leido.Borrar(cnx, true), leido.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(0, BD.Cuenta("regimenes_fiscales", "id_compania = " + Cia));
+
+                // El régimen de una factura se guarda como texto, como lo guardan las funciones de ZenviRo.
+                BD.Sql("delete from cfd_regimenes_fiscales where id_cfd = " + Cia);
+                CFDRegimenesFiscales deFactura = new CFDRegimenesFiscales { IdCFD = Cia.ToString(), Regimen = "Sueldos y Salarios" };
+                Assert.True(deFactura.Insertar(cnx), deFactura.MensajesSistema.ObtenerStringMensajes());
+                deFactura.Regimen = "Arrendamiento";
+                Assert.True(deFactura.Modificar(cnx), deFactura.MensajesSistema.ObtenerStringMensajes());
+                CFDRegimenesFiscales leidoDeFactura = new CFDRegimenesFiscales { IdCFD = Cia.ToString(), IdRegimen = deFactura.IdRegimen };
+                Assert.True(leidoDeFactura.Consultar(cnx), leidoDeFactura.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Arrendamiento", leidoDeFactura.Regimen);
             }
         }
 
         [Fact]
         public void ContratoDeCompaniaSeGraba_ContratoInexistenteSeRechaza()
         {
-            BD.Sql("delete from contrato_companias where id_contrato = 1", "delete from contratos where id_contrato = " + Cia,
+            BD.Sql("delete from contrato_companias where id_contrato = " + Cia, "delete from contratos where id_contrato = " + Cia,
                    "insert into contratos (id_contrato) values (" + Cia + ")");
             using (DAConexion cnx = BD.Cnx())
             {
-                // Como está escrito, Validar busca IdContrato en usuarios e IdCompania en contratos.
-                ContratoCompanias contrato = new ContratoCompanias { IdContrato = "1", IdCompania = Cia.ToString() };
+                ContratoCompanias contrato = new ContratoCompanias { IdContrato = Cia.ToString(), IdCompania = Cia.ToString() };
                 Assert.True(contrato.Insertar(cnx), contrato.MensajesSistema.ObtenerStringMensajes());
-                Assert.Equal(1, BD.Cuenta("contrato_companias", "id_contrato = 1 and id_compania = " + Cia));
+                Assert.Equal(1, BD.Cuenta("contrato_companias", "id_contrato = " + Cia + " and id_compania = " + Cia));
 
-                ContratoCompanias otro = new ContratoCompanias { IdContrato = "1", IdCompania = "999999" };
+                ContratoCompanias otro = new ContratoCompanias { IdContrato = "999999", IdCompania = "999999" };
                 Assert.False(otro.Insertar(cnx));
-                Assert.Equal("Id Compania no existe en la tabla de Compania", otro.MensajesSistema.UltimoMensaje());
+                Assert.Equal("Id Contrato no existe en la tabla Contratos" + Environment.NewLine + "Id Compania no existe en la tabla de Compania",
+                             otro.MensajesSistema.ObtenerStringMensajes());
             }
         }
     }

@@ -39,6 +39,11 @@ namespace BrameLix.Tests
                 PlantillaXML sinDescripcion = new PlantillaXML { IdPlantillaXSDBase = xsd.IdPlantillaXSDBase, CadenaXML = "<Pedido/>" };
                 Assert.False(sinDescripcion.Insertar(cnx));
                 Assert.Equal("Debe especificar la descripcion de la Plantilla XML", sinDescripcion.MensajesSistema.UltimoMensaje());
+                Assert.True(xml.BorrarPorIdPlantillaXML(cnx), xml.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(0, BD.Cuenta("plantillas_xml", "id_plantilla_xsd_base = " + xsd.IdPlantillaXSDBase));
+                Assert.True(xml.Insertar(cnx), xml.MensajesSistema.ObtenerStringMensajes());
+                Assert.True(xml.BorrarPorIdPlantillaXSD(cnx), xml.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(0, BD.Cuenta("plantillas_xml", "id_plantilla_xsd_base = " + xsd.IdPlantillaXSDBase));
 
                 PlantillasXSDBase invalida = new PlantillasXSDBase { Descripcion = "BRL Inválida", TipoPlantilla = TiposPlantillasXSD.Complemento, CadenaXSD = Xsd.Replace("xs:string", "xs:noexiste") };
                 Assert.False(invalida.Insertar(cnx));
@@ -64,6 +69,10 @@ namespace BrameLix.Tests
                 PlantillasXMLAsignadas actual = new PlantillasXMLAsignadas();
                 Assert.True(actual.ConsultarActualPorCompania(cnx, Cia.ToString(), TiposPlantillasXML.Ingresos), actual.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal("<Pedido Numero=\"2\"/>", actual.CadenaXML);
+                PlantillasXMLAsignadas porLlave = new PlantillasXMLAsignadas { IdPlantillaXML = primera.IdPlantillaXML, IdPlantillaXSDBase = xsd.IdPlantillaXSDBase, FechaDesde = DateTime.Today };
+                Assert.True(porLlave.Consultar(cnx), porLlave.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("<Pedido Numero=\"1\"/>", porLlave.CadenaXML);
+                Assert.Equal("BRL Ingresos", porLlave.Descripcion);
 
                 PlantillasXMLAsignadas ambos = new PlantillasXMLAsignadas { IdPlantillaXSDBase = xsd.IdPlantillaXSDBase, IdCompania = Cia.ToString(), IdAsociado = "1", CadenaXML = "<Pedido/>" };
                 Assert.False(ambos.Insertar(cnx, TiposPlantillasXML.Ingresos));
@@ -86,6 +95,10 @@ namespace BrameLix.Tests
                 Assert.True(actual.ConsultarActualPorCompania(cnx, Cia.ToString(), TiposPlantillasXSD.Complemento), actual.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal("Complemento 2", actual.Descripcion);
                 Assert.Equal(TiposPlantillasXSD.Complemento, actual.TipoPlantilla);
+                PlantillasXSDAsignadas hace20Dias = new PlantillasXSDAsignadas();
+                Assert.True(hace20Dias.ConsultarEnFechaPorCompania(cnx, Cia.ToString(), DateTime.Today.AddDays(-20), TiposPlantillasXSD.Complemento),
+                            hace20Dias.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Complemento 1", hace20Dias.Descripcion);
                 Assert.Equal(2, new PlantillasXSDAsignadasSelector().ObtenerLista(cnx, Cia.ToString(), "").Count);
 
                 PlantillasXSDAsignadas sinDueno = new PlantillasXSDAsignadas { Descripcion = "Sin dueño", TipoPlantilla = TiposPlantillasXSD.Addenda, CadenaXSD = Xsd };

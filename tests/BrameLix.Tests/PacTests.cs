@@ -39,6 +39,12 @@ namespace BrameLix.Tests
                 int folios = compania.TimbresTotales;
                 Assert.True(folios > 0);
                 Assert.Equal(folios.ToString(), BD.Valor("select timbres_totales from companias where id_compania = " + Cia));
+                // Guardada sin siguiente folio, se lee y se le cambia la calle.
+                Companias leida = new Companias { IdCompania = Cia.ToString() };
+                Assert.True(leida.Consultar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
+                leida.Calle = "Juárez";
+                Assert.True(leida.Modificar(cnx), leida.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Juárez", BD.Valor("select calle from companias where id_compania = " + Cia));
 
                 Companias sinRFC = Compania("");
                 Assert.False(sinRFC.Insertar(cnx));
