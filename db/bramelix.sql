@@ -203,7 +203,7 @@ CREATE TABLE cfd_pagos (id_cfd int NOT NULL, id_pago int NOT NULL, id_cfd_genera
 CREATE TABLE cfd_pagos_totales (id_cfd_generado int NOT NULL PRIMARY KEY, TotalRetencionesIVA decimal(18,6), TotalRetencionesISR decimal(18,6),
   TotalRetencionesIEPS decimal(18,6), TotalTrasladosBaseIVA16 decimal(18,6), TotalTrasladosImpuestoIVA16 decimal(18,6),
   TotalTrasladosBaseIVA8 decimal(18,6), TotalTrasladosImpuestoIVA8 decimal(18,6), TotalTrasladosBaseIVA0 decimal(18,6),
-  TotalTrasladosBaseIVA10 decimal(18,6), TotalTrasladosImpuestoIVA0 decimal(18,6), TotalTrasladosBaseIVAExento decimal(18,6),
+  TotalTrasladosImpuestoIVA0 decimal(18,6), TotalTrasladosBaseIVAExento decimal(18,6),
   MontoTotalPagos decimal(18,6));
 CREATE TABLE CFD_Metodos_Pago (clave varchar(10) NOT NULL PRIMARY KEY, Descripcion varchar(255));
 CREATE TABLE c_formapago (id_formapago varchar(10) NOT NULL PRIMARY KEY, descripcion varchar(255));
@@ -256,7 +256,7 @@ CREATE TABLE c_TipoFigura (id_TFigura int NOT NULL PRIMARY KEY, Clave varchar(50
 CREATE TABLE remisiones (id_remision int NOT NULL PRIMARY KEY, id_cfd_original int NULL, id_nota_credito int NULL, id_cfd int NULL,
   id_compania int NOT NULL, id_sucursal int NULL, id_asociado int NOT NULL, id_moneda int NOT NULL, folio int, clave_unica varchar(100),
   esta_facturado int, genero_nota_credito int, metodo_de_pago varchar(50), forma_de_pago varchar(50), condiciones_de_pago varchar(1000),
-  numero_cuenta varchar(50), estatus int, id_estatus int NULL, sub_total decimal(18,6), descuento decimal(18,6), motivo_descuento varchar(1000),
+  numero_cuenta varchar(50), estatus int, sub_total decimal(18,6), descuento decimal(18,6), motivo_descuento varchar(1000),
   comentarios varchar(1000), total decimal(18,6), esta_cancelado int DEFAULT 0, motivo_cancelacion varchar(1000) NULL,
   fecha_cancelacion datetime(3) NULL, fecha_facturacion datetime(3) NULL, fecha_remision datetime(3) NOT NULL, enviar_correo int,
   regimen_fiscal varchar(50), id_UsoCFDI varchar(10), Moneda varchar(10), Exportacion varchar(10), Periodicidad varchar(10),
@@ -300,7 +300,7 @@ CREATE TABLE remisiones_otros_impuestos (id_remision int NOT NULL, id_registro i
 CREATE TABLE remisiones_estatus (id_estatus int NOT NULL PRIMARY KEY, descripcion varchar(255),
   id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL);
 CREATE TABLE remisiones_cambios (id_registro int NOT NULL PRIMARY KEY, id_compania int, id_remision int, numero_transaccion int, id_estatus int,
-  descripcion_cambio varchar(1000), descripcion varchar(1000), id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL,
+  descripcion_cambio varchar(1000), id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL,
   KEY (id_remision));
 
 DELIMITER //

@@ -170,13 +170,14 @@ namespace BrameLix.BRL
             if ((tipoAfectacionBD == TipoAfectacionBD.daInsert) || (tipoAfectacionBD == TipoAfectacionBD.daUpdate))
             {
                 // The pair PermisoSCT plus NumeroPermisoSCT and the Clave are each checked against
-                // every existing row in the table.
-                if (DAUtileriasSQL.ExisteRegistro(cnx, "c_AutoTransporte", "PermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(PermisoSCT) + " and NumeroPermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(NumeroPermisoSCT)))
+                // the other rows in the table; on update the vehicle being changed is left out.
+                string otros = (tipoAfectacionBD == TipoAfectacionBD.daUpdate && !resultado) ? " and Id_AutoTransporte <> " + DAUtileriasSQL.NumeroParaSQL(IdAutotransporte) : "";
+                if (DAUtileriasSQL.ExisteRegistro(cnx, "c_AutoTransporte", "PermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(PermisoSCT) + " and NumeroPermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(NumeroPermisoSCT) + otros))
                 {
                     resultado = true;
                     mensajesSistema.RegistrarMensaje("Ya se registró un Autotransporte con el Permiso SCT " + PermisoSCT + " y Numero Permiso SCT " + NumeroPermisoSCT);
                 }
-                if (DAUtileriasSQL.ExisteRegistro(cnx, "c_AutoTransporte", "Clave = " + DAUtileriasSQL.CadenaParaSQL(Clave)))
+                if (DAUtileriasSQL.ExisteRegistro(cnx, "c_AutoTransporte", "Clave = " + DAUtileriasSQL.CadenaParaSQL(Clave) + otros))
                 {
                     resultado = true;
                     mensajesSistema.RegistrarMensaje("Ya se registró un Autotransporte con la clave " + Clave + " y Numero Permiso SCT ");
@@ -309,7 +310,7 @@ namespace BrameLix.BRL
             String   cmdSQL;
             Boolean  lTransaccion = false;
 
-            if (Validar(cnx, TipoAfectacionBD.daUpdate))
+            if (!Validar(cnx, TipoAfectacionBD.daUpdate))
             {
                 return false;
             }

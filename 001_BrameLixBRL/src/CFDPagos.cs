@@ -1074,6 +1074,7 @@ namespace BrameLix.BRL
             }
 
             cfd_new.IdAsociado = cfd.IdAsociado;
+            cfd_new.IdMoneda = cfd.IdMoneda;
 
             //Pago
             cfd_new.CuentaPago = NumeroCheque;
@@ -1110,6 +1111,12 @@ namespace BrameLix.BRL
                 }
             }
 
+            // The partial-payment invoice is saved and stamped like any new CFD.
+            if (!cfd_new.Insertar(cnx, true, false, false))
+            {
+                mensajesSistema.AdicionarMensajes(cfd_new.MensajesSistema);
+                return false;
+            }
             return true;
         }
 
@@ -1120,7 +1127,7 @@ namespace BrameLix.BRL
         {
             bool error = true;
 
-            error = cnx.BeginTransaction();
+            cnx.BeginTransaction();
 
             string query =
                 " execute sp_ActualizarCancelacion  " +
@@ -1146,9 +1153,7 @@ namespace BrameLix.BRL
                 error = false;
             }
 
-            // This returns the negation of the flag. On success that is the inverse of what
-            // BeginTransaction returned, and after a failure it is true.
-            return error != true;
+            return error;
         }
 
         /// <summary>

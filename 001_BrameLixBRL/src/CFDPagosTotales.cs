@@ -118,7 +118,7 @@ namespace BrameLix.BRL
                 "  TotalTrasladosImpuestoIVA16," +
                 "  TotalTrasladosBaseIVA8," +
                 "  TotalTrasladosImpuestoIVA8," +
-                "  TotalTrasladosBaseIVA10," +
+                "  TotalTrasladosBaseIVA0," +
                 "  TotalTrasladosImpuestoIVA0," +
                 "  TotalTrasladosBaseIVAExento," +
                 "  MontoTotalPagos" +

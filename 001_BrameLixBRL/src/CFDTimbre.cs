@@ -586,7 +586,6 @@ namespace BrameLix.BRL
                 this.UUID = respuestaServicioTFD.UUID;
                 this.Version = respuestaServicioTFD.version;
                 this.NumeroCertificadoSAT = respuestaServicioTFD.noCertificadoSAT;
-                ObtenerCodigoBidimensional(Path.GetTempFileName());
 
                 return true;
             }

@@ -635,7 +635,7 @@ namespace BrameLix.BRL
                 // transaction.
                 hayTransaccion = cnx.BeginTransaction();
 
-                // Empty CFD ids are written as SQL null. IdSucursal is tested for null, which
+                // Empty CFD ids and an empty status are written as SQL null. IdSucursal is tested for null, which
                 // Validar sets when the branch is blank.
                 cmd =
 " insert into remisiones (                 id_remision,                id_cfd_original,                id_nota_credito,                id_cfd,                id_compania,                id_sucursal,                id_asociado,                id_moneda,                folio,                clave_unica,                esta_facturado,                genero_nota_credito,                metodo_de_pago,                forma_de_pago,                condiciones_de_pago,                numero_cuenta,                estatus,                sub_total,                 descuento,                 motivo_descuento,                 comentarios,                 total,                 esta_cancelado ,                 motivo_cancelacion ,                 fecha_cancelacion ,                 fecha_facturacion,                fecha_remision,                enviar_correo,                id_usr,                f_r,                f_m,                 regimen_fiscal,                 id_UsoCFDI,                 Moneda,                 Exportacion,                 Periodicidad,                 Meses,                 Anio,                 tipo_cambio) values (           " +
@@ -655,7 +655,7 @@ DAUtileriasSQL.CadenaParaSQL(MetodoDePago) + " ,           " +
 DAUtileriasSQL.CadenaParaSQL(FormaDePago) + " ,           " +
 DAUtileriasSQL.CadenaParaSQL(CondicionesDePago) + " ,           " +
 DAUtileriasSQL.CadenaParaSQL(NumeroCuenta) + " ,           " +
-DAUtileriasSQL.NumeroParaSQL(IdEstatus) + " ,           " +
+(IdEstatus == "" ? "null" : DAUtileriasSQL.NumeroParaSQL(IdEstatus)) + " ,           " +
 DAUtileriasSQL.NumeroParaSQL(SubTotal) + " ,           " +
 DAUtileriasSQL.NumeroParaSQL(Descuento) + " ,           " +
 DAUtileriasSQL.CadenaParaSQL(MotivoDescuento) + " ,           " +
@@ -1281,6 +1281,8 @@ where        t1.clave_unica = " + DAUtileriasSQL.CadenaParaSQL(ClaveUnica);
                 this.Receptor.Estado = asociadoDir.Estado;
                 this.Receptor.Pais = asociadoDir.Pais;
                 this.Receptor.CodigoPostal = asociadoDir.CodigoPostal;
+                this.Receptor.RegimenFiscal = oAsociado.RegimenFiscal;
+                this.Receptor.UsoCFDI = oAsociado.UsoCFDi;
 
                 // idDireccionEntrega must not be null: string.Empty is compared by value, so a
                 // null goes into the first branch and is used as the address id.
@@ -1855,7 +1857,7 @@ set      esta_cancelado      = " + DAUtileriasSQL.NumeroParaSQL(this.EstaCancela
                 cmd =
 @" update
   remisiones
-set      id_estatus      = " + DAUtileriasSQL.NumeroParaSQL(idEstatus) +
+set      estatus         = " + DAUtileriasSQL.NumeroParaSQL(idEstatus) +
 @",           id_usr              = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) +
 @",           f_m                 = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) +
 @" where    id_remision              = " + DAUtileriasSQL.NumeroParaSQL(this.IdRemision) +

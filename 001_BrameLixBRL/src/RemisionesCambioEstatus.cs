@@ -402,14 +402,13 @@ namespace BrameLix.BRL
             try
             {                    
                 transacionAbierta = cnx.BeginTransaction();
-                // Here the reason goes into column descripcion and id_estatus is quoted as text,
-                // while Insertar writes descripcion_cambio and a numeric id_estatus.
+                // Here id_estatus is quoted as text, while Insertar writes a numeric id_estatus.
                 sql = " update   remisiones_cambios set"
                     + "        id_remision                       =" + DAUtileriasSQL.NumeroParaSQL(this.IdRemision) 
                     + ",            id_compania                       =" + DAUtileriasSQL.NumeroParaSQL(this.IdCompania)            
                     + ",            numero_transaccion                =" + DAUtileriasSQL.NumeroParaSQL(this.NumeroTransaccion)            
                     + ",            id_estatus                        =" + DAUtileriasSQL.CadenaParaSQL(this.IdEstatus) 
-                    + ",            descripcion                       =" + DAUtileriasSQL.CadenaParaSQL(this.Descripcion)  
+                    + ",            descripcion_cambio                =" + DAUtileriasSQL.CadenaParaSQL(this.Descripcion)  
                     + ",            id_usr                            =" + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario)                      
                     + ",            f_m                               =" + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now)        
                     + " where      id_registro                       =" + DAUtileriasSQL.NumeroParaSQL(this.IdRegistro);
@@ -525,7 +524,7 @@ namespace BrameLix.BRL
                             this.registro.idRemision = row["id_remision"].ToString();               
                             this.registro.numeroTransaccion = row[ "numero_transaccion"].ToString();               
                             this.registro.idEstatus = row[ "id_estatus"].ToString();               
-                            this.registro.descripcion = row[ "descripcion"].ToString();                
+                            this.registro.descripcion = row[ "descripcion_cambio"].ToString();                
                             this.registro.idUsr = row[ "id_usr"].ToString();               
                             this.registro.fR = (DateTime) row["f_r"];               
                             this.registro.fM = (DateTime) row["f_m"];

@@ -173,17 +173,14 @@ namespace BrameLix.BRL
                     // rolls back the whole import.
                     ResultadosFoliosRemisiones = data.Select("Folio = " + FoliosRemisiones[i]);
                     remision = new Remisiones();
+                    // The sums are reset for every folio, so a note's totals are those of its own lines.
+                    Total = 0;
+                    Importe = 0;
+                    Descuento = 0;
+                    ImpuestosRetenidos = 0;
+                    ImpuestosTrasladados = 0;
                     foreach (DataRow result in ResultadosFoliosRemisiones)
                     {
-                        // The per-line sums are reset for every line, but Descuento is not.
-                        // Because the header fields below are rewritten each time, the totals that
-                        // remain reflect the last line plus a Descuento carried across all lines
-                        // and folios.
-                        Total = 0;
-                        Importe = 0;
-                        ImpuestosRetenidos = 0;
-                        ImpuestosTrasladados = 0;
-
                         remision.EstaCancelado = "0";
                         remision.GeneroNotaCredito = "0";
                         remision.EstaFacturado = "0";
@@ -226,6 +223,12 @@ namespace BrameLix.BRL
                         concepto.TrasladarIEPS = result[19].ToString();
                         concepto.RetenerIVA = result[21].ToString();
                         concepto.RetenerISR = result[22].ToString();
+                        concepto.TasaIVA = result[18].ToString();
+                        concepto.TasaIEPS = result[20].ToString();
+                        // The line's withheld rates and tax amounts are filled below from the taxes
+                        // that apply to it.
+                        concepto.TasaIvaRet = concepto.TasaIsrRet = "0";
+                        concepto.ImporteIvaTras = concepto.ImporteIepsTras = concepto.ImporteIvaRet = concepto.ImporteIsrRet = "0";
 
                         //IMPUESTOS TRASLADADOS
                         if(concepto.TrasladarIVA=="1")
@@ -238,6 +241,7 @@ namespace BrameLix.BRL
                             // non-numeric rate throws and aborts the whole import.
                             traslado.Importe = Math.Round(decimal.Parse(concepto.Importe) * (decimal.Parse(traslado.Tasa) / 100), 2).ToString();
                             traslado.Impuesto = "IVA";
+                            concepto.ImporteIvaTras = traslado.Importe;
                             remision.Impuestos.Traslados.Add(traslado);
                             ImpuestosTrasladados += decimal.Parse(traslado.Importe);
                         }
@@ -248,6 +252,7 @@ namespace BrameLix.BRL
                             traslado.Tasa = result[20].ToString();
                             traslado.Importe = Math.Round(decimal.Parse(concepto.Importe) * (decimal.Parse(traslado.Tasa) / 100), 2).ToString();
                             traslado.Impuesto = "IEPS";
+                            concepto.ImporteIepsTras = traslado.Importe;
                             remision.Impuestos.Traslados.Add(traslado);
                             ImpuestosTrasladados += decimal.Parse(traslado.Importe);
                         }
@@ -262,6 +267,8 @@ namespace BrameLix.BRL
                             retencion.Tasa = DAUtileriasSQL.ObtenerParametro(cnx, remision.IdCompania, remision.IdSucursal, "TasaIVARetener");
                             retencion.Importe = Math.Round(decimal.Parse(concepto.Importe) * (decimal.Parse(retencion.Tasa) / 100), 2).ToString();
                             retencion.Impuesto = "IVA";
+                            concepto.TasaIvaRet = retencion.Tasa;
+                            concepto.ImporteIvaRet = retencion.Importe;
                             remision.Impuestos.Retenciones.Add(retencion);
                             ImpuestosRetenidos += decimal.Parse(retencion.Importe);
                         }
@@ -271,6 +278,8 @@ namespace BrameLix.BRL
                             retencion.Tasa = DAUtileriasSQL.ObtenerParametro(cnx, remision.IdCompania, remision.IdSucursal, "TasaISRRetener");
                             retencion.Importe = Math.Round(decimal.Parse(concepto.Importe) * (decimal.Parse(retencion.Tasa) / 100), 2).ToString();
                             retencion.Impuesto = "ISR";
+                            concepto.TasaIsrRet = retencion.Tasa;
+                            concepto.ImporteIsrRet = retencion.Importe;
                             remision.Impuestos.Retenciones.Add(retencion);
                             ImpuestosRetenidos += decimal.Parse(retencion.Importe);
                         }
@@ -281,9 +290,9 @@ namespace BrameLix.BRL
                         // server's decimal separator.
                         Importe += decimal.Parse(concepto.Importe);
                         Descuento += decimal.Parse(concepto.Descuento == "" ? "0" : concepto.Descuento);
-                        // Total is added to, not assigned, from running values. For a single line:
-                        // Importe 100, Descuento 0, IVA 16 and ISR 10 give 106.
-                        Total += (Importe - Descuento) + ImpuestosTrasladados - ImpuestosRetenidos;
+                        // Total comes from the running sums. For a single line: Importe 100,
+                        // Descuento 0, IVA 16 and ISR 10 give 106.
+                        Total = (Importe - Descuento) + ImpuestosTrasladados - ImpuestosRetenidos;
 
 
                         //DatosFiscales

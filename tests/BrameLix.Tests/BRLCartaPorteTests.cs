@@ -54,6 +54,19 @@ namespace BrameLix.Tests
                 Autotransportes repetido = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0002", Clave = "BRL-T1", Placa = "XYZ9876", Año = "2021", Habilitado = "1" };
                 Assert.False(repetido.Insertar(cnx));
                 Assert.Equal("Ya se registró un Autotransporte con la clave BRL-T1 y Numero Permiso SCT ", repetido.MensajesSistema.UltimoMensaje());
+
+                // Cambios al mismo vehículo, con su clave y con otro permiso y clave; la clave de otro vehículo se rechaza.
+                camion.Placa = "ABC9999";
+                Assert.True(camion.Modificar(cnx), camion.MensajesSistema.ObtenerStringMensajes());
+                camion.NumeroPermisoSCT = "BRL-0003";
+                camion.Clave = "BRL-T3";
+                Assert.True(camion.Modificar(cnx), camion.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("ABC9999|BRL-0003", BD.Valor("select concat(Placa, '|', NumeroPermisoSCT) from c_AutoTransporte where Clave = 'BRL-T3'"));
+                Autotransportes otro = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0004", Clave = "BRL-T4", Placa = "XYZ9876", Año = "2021", Habilitado = "1" };
+                Assert.True(otro.Insertar(cnx), otro.MensajesSistema.ObtenerStringMensajes());
+                camion.Clave = "BRL-T4";
+                Assert.False(camion.Modificar(cnx));
+                Assert.Equal("Ya se registró un Autotransporte con la clave BRL-T4 y Numero Permiso SCT ", camion.MensajesSistema.UltimoMensaje());
                 AutotransporteSeguros inexistente = new AutotransporteSeguros { IdSeguro = "999999" };
                 Assert.False(inexistente.Consultar(cnx));
                 Assert.Equal("No se encontraron registros para el IdSeguro 999999", inexistente.MensajesSistema.UltimoMensaje());

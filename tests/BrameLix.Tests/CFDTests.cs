@@ -67,7 +67,7 @@ namespace BrameLix.Tests
                 foreach (string t in new[] { "remisiones_conceptos", "remisiones_emisor", "remisiones_receptor", "remisiones_direcciones_entrega",
                     "remisiones_impuestos", "remisiones_impuestos_traslados", "remisiones_cambios" })
                     Sql(cnx, "delete from " + t + " where id_remision in (select id_remision from remisiones where id_compania = @c)", "c", Cia);
-                foreach (string t in new[] { "cfd", "remisiones", "companias", "companias_archivos" })
+                foreach (string t in new[] { "cfd", "remisiones", "companias", "companias_archivos", "sucursales" })
                     Sql(cnx, "delete from " + t + " where id_compania = @c", "c", Cia);
                 Sql(cnx, "delete from asociados where id_asociado = @a", "a", Aso);
                 Sql(cnx, "delete from asociados_direcciones where id_asociado = @a", "a", Aso);
@@ -293,6 +293,36 @@ namespace BrameLix.Tests
             }
         }
 
+        [Fact]
+        public void PagoCanceladoRestauraElSaldo_ParcialidadLlegaAlSello_TotalesDelPagoPorTasa()
+        {
+            using (DAConexion cnx = BD.Cnx())
+            {
+                GuardarTimbrada(cnx);
+                Sql(cnx, "update cfd set saldo_pendiente = 248 where id_cfd = @id", "id", Timbrada);
+                Sql(cnx, "insert into cfd_pagos (id_cfd, id_pago, monto, saldo_anterior, saldo_nuevo, esta_cancelado, id_usr, f_r, f_m) values (@id, 1, 100, 348, 248, 0, 1, @f, @f)",
+                    "id", Timbrada, "f", DateTime.Now);
+                CFDPagos pago = new CFDPagos { IdCFD = Timbrada.ToString(), IdPago = "1", MontoPago = "100", SaldoAnterior = "348", SaldoNuevo = "248", Descripcion = "Pago duplicado" };
+                Assert.True(pago.Cancelar(cnx), pago.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(348m, decimal.Parse(BD.Valor("select saldo_pendiente from cfd where id_cfd = " + Timbrada)));
+                Assert.Equal("1", BD.Valor("select esta_cancelado from cfd_pagos where id_cfd = " + Timbrada));
+                CFDPagos sinFactura = new CFDPagos { IdCFD = "", IdPago = "1", MontoPago = "100", SaldoAnterior = "348", SaldoNuevo = "248", Descripcion = "x" };
+                Assert.False(sinFactura.Cancelar(cnx));
+
+                Sql(cnx, "delete from CFD_Metodos_Pago where clave = '01'");
+                Sql(cnx, "insert into CFD_Metodos_Pago (clave, Descripcion) values ('01', 'Efectivo')");
+                CFDPagos parcialidad = new CFDPagos { IdCFD = Timbrada.ToString(), MontoPago = "116", TipoPago = "Efectivo", Descripcion = "Parcialidad 1" };
+                Assert.False(parcialidad.GenerarPagoParcial(cnx));
+                Assert.Contains(Seal, parcialidad.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(1, BD.Cuenta("cfd", "id_compania = " + Cia));
+
+                BD.Sql("delete from cfd_pagos_totales where id_cfd_generado = " + Timbrada);
+                CFDPagosTotales totales = new CFDPagosTotales { Id_cfd_generado = Timbrada.ToString(), TotalTrasladosBaseIVA0 = "50", MontoTotalPagos = "50" };
+                Assert.True(totales.Insertar(cnx));
+                Assert.Equal(50m, decimal.Parse(BD.Valor("select TotalTrasladosBaseIVA0 from cfd_pagos_totales where id_cfd_generado = " + Timbrada)));
+            }
+        }
+
         private static Remisiones Remision(DAConexion cnx)
         {
             Remisiones remision = new Remisiones { EstaCancelado = "0", GeneroNotaCredito = "0", EstaFacturado = "0", FechaRemision = DateTime.Now, IdEstatus = "951",
@@ -321,6 +351,18 @@ namespace BrameLix.Tests
 
                 RemisionesCambioEstatus cambio = new RemisionesCambioEstatus { IdCompania = Cia.ToString(), IdRemision = remision.IdRemision, IdEstatus = "952", Descripcion = "Cliente canceló" };
                 Assert.True(cambio.Insertar(cnx), cambio.MensajesSistema.ObtenerStringMensajes());
+                RemisionesCambioEstatus motivo = new RemisionesCambioEstatus { IdCompania = Cia.ToString(), IdRemision = remision.IdRemision };
+                Assert.True(motivo.Consultar(cnx), motivo.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Cliente canceló", motivo.Descripcion);
+                cambio.Descripcion = "Pedido duplicado";
+                Assert.True(cambio.Modificar(cnx), cambio.MensajesSistema.ObtenerStringMensajes());
+                Assert.True(motivo.Consultar(cnx), motivo.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("Pedido duplicado", motivo.Descripcion);
+
+                Assert.True(remision.ModificarEstatus(cnx, "953"), remision.MensajesSistema.ObtenerStringMensajes());
+                Remisiones conEstatus = new Remisiones { IdRemision = remision.IdRemision };
+                Assert.True(conEstatus.Consultar(cnx), conEstatus.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("953", conEstatus.IdEstatus);
 
                 remision.EstaCancelado = "1";
                 remision.FechaCancelacion = DateTime.Now;
@@ -335,6 +377,26 @@ namespace BrameLix.Tests
                 Assert.Equal("952", leida.IdEstatus);
                 Assert.Equal(1, BD.Cuenta("remisiones_cambios", "id_remision = " + remision.IdRemision));
             }
+        }
+
+        [Fact]
+        public void ImportacionDeRemisionesGrabaCadaNotaConLosTotalesDeSusRenglones()
+        {
+            string archivo = Path.Combine(Path.GetTempPath(), "remisiones-" + Guid.NewGuid().ToString("N") + ".txt");
+            Func<string, string, string, string> renglon = (folio, importe, descripcion) =>
+                "950-" + folio + "|" + folio + "||S950||9501|PUE|01|Contado|" + Mon + "|1|" + importe + "|" + importe + "|" + descripcion + "|0|Pieza|U-1|1|16|0|0|0|0";
+            File.WriteAllLines(archivo, new[] { renglon("951", "200.00", "Camisa"), renglon("951", "100.00", "Corbata"), renglon("952", "50.00", "Calcetas"), renglon("952", "30.00", "Pañuelo") });
+            using (DAConexion cnx = BD.Cnx())
+            {
+                Sql(cnx, "insert into sucursales (id_compania, id_sucursal, clave_sucursal, nombre, id_usr, f_r, f_m) values (@c, 1, 'S950', 'Matriz', 1, @f, @f)", "c", Cia, "f", DateTime.Now);
+                RemisionesImportacion importacion = new RemisionesImportacion();
+                Assert.True(importacion.ImportarDesdeArchivoPIPE(cnx, archivo));
+                string reporte = Path.ChangeExtension(archivo, ".log");
+                importacion.GenerarArchivoRegistro(reporte);
+                Assert.Contains("Remisiones procesadas: correctamente 2", File.ReadAllText(reporte));
+            }
+            Assert.Equal("300.00|0.00|348.00", BD.Valor("select concat(cast(sub_total as decimal(18,2)), '|', cast(descuento as decimal(18,2)), '|', cast(total as decimal(18,2))) from remisiones where id_compania = " + Cia + " and folio = 951"));
+            Assert.Equal("80.00|0.00|92.80", BD.Valor("select concat(cast(sub_total as decimal(18,2)), '|', cast(descuento as decimal(18,2)), '|', cast(total as decimal(18,2))) from remisiones where id_compania = " + Cia + " and folio = 952"));
         }
 
         [Fact]

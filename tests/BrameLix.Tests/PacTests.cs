@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BrameLix.BRL;
 using BrameLix.DAL;
 using Xunit;
@@ -160,6 +161,7 @@ namespace BrameLix.Tests
             Assert.Equal("1.1", r[2]);
             Assert.Equal("False", r[4]);
             Assert.Contains("El timbrador Respondio : 301", r[5]);
+            Assert.Equal("True", r[6]);
         }
 
         private static void TimbrarConTimbreFiscal()
@@ -191,7 +193,12 @@ namespace BrameLix.Tests
                 timbre.Timbrador = CFDTimbre.Timbradores.TimbreFiscal;
                 timbre.ArchivoXML = System.Text.Encoding.UTF8.GetBytes(timbre.StringArchivoXML);
                 bool timbrado = timbre.CertificacionTimbreFiscal(cnx);
-                string[] r = { timbrado.ToString(), timbre.UUID, timbre.Version, timbre.MensajesSistema.ObtenerStringMensajes(), "", "" };
+                string[] r = { timbrado.ToString(), timbre.UUID, timbre.Version, timbre.MensajesSistema.ObtenerStringMensajes(), "", "", "" };
+                // El timbre se guarda con el QR de los datos de verificación.
+                string sello = timbre.Sello;
+                if (timbre.Insertar(cnx, false))
+                    r[6] = DACriptografia.CodigoBidimensional("https://verificacfdi.facturaelectronica.sat.gob.mx/default.aspx?&id=" + timbre.UUID +
+                        "&re=EKU9003173C9&rr=XAXX010101000&tt=000000000000000116.000000&fe=" + sello.Substring(sello.Length - 8)).SequenceEqual(timbre.ImagenQR).ToString();
                 timbre.ArchivoXML = System.Text.Encoding.UTF8.GetBytes("<factura/>");
                 r[4] = timbre.CertificacionTimbreFiscal(cnx).ToString();
                 r[5] = timbre.MensajesSistema.ObtenerStringMensajes();
