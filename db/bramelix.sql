@@ -206,6 +206,12 @@ CREATE TABLE cfd_pagos_totales (id_cfd_generado int NOT NULL PRIMARY KEY, TotalR
   TotalTrasladosImpuestoIVA0 decimal(18,6), TotalTrasladosBaseIVAExento decimal(18,6),
   MontoTotalPagos decimal(18,6));
 CREATE TABLE CFD_Metodos_Pago (clave varchar(10) NOT NULL PRIMARY KEY, Descripcion varchar(255));
+INSERT INTO CFD_Metodos_Pago (clave, Descripcion) VALUES ('01', 'Efectivo'), ('02', 'Cheque nominativo'),
+  ('03', 'Transferencia electronica de fondos'), ('04', 'Tarjeta de credito'), ('05', 'Monedero electronico'), ('06', 'Dinero electronico'),
+  ('08', 'Vales de despensa'), ('12', 'Dacion en pago'), ('13', 'Pago por subrogacion'), ('14', 'Pago por consignacion'), ('15', 'Condonacion'),
+  ('17', 'Compensacion'), ('23', 'Novacion'), ('24', 'Confusion'), ('25', 'Remision de deuda'), ('26', 'Prescripcion o caducidad'),
+  ('27', 'A satisfaccion del acreedor'), ('28', 'Tarjeta de debito'), ('29', 'Tarjeta de servicios'), ('30', 'Aplicacion de anticipos'),
+  ('31', 'Intermediario pagos'), ('99', 'Por definir');
 CREATE TABLE c_formapago (id_formapago varchar(10) NOT NULL PRIMARY KEY, descripcion varchar(255));
 
 CREATE TABLE cfd_cp_CartaPorte (id_cp int NOT NULL PRIMARY KEY, id_cfd int, Version decimal(18,6), TranspInternac varchar(10),

@@ -309,8 +309,6 @@ namespace BrameLix.Tests
                 CFDPagos sinFactura = new CFDPagos { IdCFD = "", IdPago = "1", MontoPago = "100", SaldoAnterior = "348", SaldoNuevo = "248", Descripcion = "x" };
                 Assert.False(sinFactura.Cancelar(cnx));
 
-                Sql(cnx, "delete from CFD_Metodos_Pago where clave = '01'");
-                Sql(cnx, "insert into CFD_Metodos_Pago (clave, Descripcion) values ('01', 'Efectivo')");
                 CFDPagos parcialidad = new CFDPagos { IdCFD = Timbrada.ToString(), MontoPago = "116", TipoPago = "Efectivo", Descripcion = "Parcialidad 1" };
                 Assert.False(parcialidad.GenerarPagoParcial(cnx));
                 Assert.Contains(Seal, parcialidad.MensajesSistema.ObtenerStringMensajes());
