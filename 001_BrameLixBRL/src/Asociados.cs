@@ -251,8 +251,9 @@ namespace BrameLix.BRL
                 this.DescTipoAsociado       = "";
                 this.RazonSocial            = "";
                 this.RFC                    = "";
-                // Only the addresses are cleared here; the accounts list keeps its items.
+                // The addresses and accounts lists are both cleared here.
                 this.Direcciones.Clear();
+                this.Cuentas.Clear();
                 this.PeriodoPago            = "";
                 this.IdMoneda               = "";
                 this.TiempoPago             = "";
@@ -687,6 +688,10 @@ namespace BrameLix.BRL
 
                 cnx.ExecuteNonQuery(e);
 
+                AsociadosCuentas cuenta = new AsociadosCuentas();
+                cuenta.IdAsociado = this.IdAsociado;
+                cuenta.BorrarPorIdAsociado(cnx);
+
                 e = " delete from " +
                         "   asociados " +
                         "where " +
@@ -750,11 +755,11 @@ namespace BrameLix.BRL
 
                 if (rfc != string.Empty)
                 { 
-                    q += " where t1.rfc = " + DAUtileriasSQL.CadenaParaSQL(rfc);
+                    q += (q.Contains(" where ") ? " and " : " where ") + "t1.rfc = " + DAUtileriasSQL.CadenaParaSQL(rfc);
                 }
                 if (clave != string.Empty)
                 {
-                    q += " and   t1.clave_asociado = " + DAUtileriasSQL.CadenaParaSQL(clave);
+                    q += (q.Contains(" where ") ? " and " : " where ") + "  t1.clave_asociado = " + DAUtileriasSQL.CadenaParaSQL(clave);
                 }
 
                 q += " order by clave_asociado, rfc , razon_social";
