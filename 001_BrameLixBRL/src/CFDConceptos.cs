@@ -682,6 +682,8 @@ namespace BrameLix.BRL
                          "        id_registro_concepto = " + IdParaSQL(IdRegistroConcepto);
                 cnx.ExecuteNonQuery(cadAux);
                                 
+                cadAux = " delete from   cfd_conceptos_complemento where  id_cfd               = " + IdParaSQL(IdCFD) + " and " +
+                         "        id_registro_concepto = " + IdParaSQL(IdRegistroConcepto);
                 cnx.ExecuteNonQuery(cadAux);
 
                 //Inserta los detalles de los Aduanas
