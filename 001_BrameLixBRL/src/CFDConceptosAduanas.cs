@@ -438,7 +438,13 @@ namespace BrameLix.BRL
                 System.Data.DataTable c = cnx.CrearDataTable(cmdSQL);
 
                 // The key is unique, so at most one row is expected. With no rows the record keeps
-                // its current values and the result is still true.
+                // its current values and the result is false.
+                if( c.Rows.Count == 0 )
+                {
+                    mensajesSistema.RegistrarMensaje("El registro no existe en la tabla cfd_conceptos_aduanas");
+                    return false;
+                }
+
                 foreach(System.Data.DataRow r in c.Rows)
                 {
                     registro.IdCFD              = r["id_cfd"].ToString();
