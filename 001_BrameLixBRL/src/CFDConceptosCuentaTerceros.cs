@@ -106,9 +106,13 @@ namespace BrameLix.BRL
         {
             String consultaSQL;
 
-            // Only the messages are cleared here. Fields left over from an earlier call survive
-            // when no row is found.
+            // The messages and the partner fields are cleared here, so nothing from an earlier
+            // call survives.
             this.mensajesSistema.Inicializar();
+            this.registro.RFCTerceros = "";
+            this.registro.NombreTerceros = "";
+            this.registro.RegimenTerceros = "";
+            this.registro.DomicilioTerceros = "";
 
 
             try
@@ -118,8 +122,7 @@ namespace BrameLix.BRL
                 Int64.Parse(this.IdTerceros);
 
                 // This is an inner join on address id 1. A partner without address 1 returns no
-                // rows, so the fields keep their previous values and the method still returns
-                // true.
+                // rows, so the fields stay empty and the method returns false.
                 consultaSQL = " select " +
                               "   t1.RFC, t1.razon_social, t1.regimen_fiscal, t2.codigo_postal " +
                               " from " +
@@ -131,6 +134,12 @@ namespace BrameLix.BRL
                               "   t1.id_asociado = " + this.IdTerceros;
 
                 System.Data.DataTable dtCFDConceptosCuentaTerceros = cnx.CrearDataTable(consultaSQL);
+
+                if (dtCFDConceptosCuentaTerceros.Rows.Count == 0)
+                {
+                    this.mensajesSistema.RegistrarMensaje("IdTerceros no existe en la tabla asociados o no tiene la direccion 1");
+                    return false;
+                }
 
                 foreach (System.Data.DataRow r in dtCFDConceptosCuentaTerceros.Rows)
                 {
