@@ -132,8 +132,15 @@ namespace BrameLix.BRL
             }
             catch
             {
-                IdRegistroAduana = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_aduana", "cfd_conceptos_partes_aduanas",
-                                                                         " id_cfd               = " + IdParaSQL(IdCFD) + " and id_registro_concepto = " + IdParaSQL(IdRegistroConcepto) + " and id_registro_parte    = " + IdParaSQL(IdRegistroParte)).ToString();
+                try
+                {
+                    IdRegistroAduana = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_aduana", "cfd_conceptos_partes_aduanas",
+                                                                             " id_cfd               = " + IdParaSQL(IdCFD) + " and id_registro_concepto = " + IdParaSQL(IdRegistroConcepto) + " and id_registro_parte    = " + IdParaSQL(IdRegistroParte)).ToString();
+                }
+                catch
+                {
+                    // The id stays as it is; Validar below reports the invalid keys and returns false.
+                }
             }
 			
 			// Validar clears MensajesSistema, so only the messages from this attempt remain.
