@@ -177,8 +177,11 @@ namespace BrameLix.BRL {
           // On insert, a blank or non-numeric id is replaced by the next free id within the same
           // id_cfd. Validar therefore changes IdRegistroFactoraje, and the new value is assigned
           // before Insertar opens its transaction.
-          IdRegistroFactoraje = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_factoraje", "cfd_factoraje",
-              " id_cfd               = " + long.Parse(IdCFD)).ToString();
+          long idCfdSiguiente;
+          if (long.TryParse(IdCFD, out idCfdSiguiente)) {
+            IdRegistroFactoraje = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_factoraje", "cfd_factoraje",
+                " id_cfd               = " + idCfdSiguiente).ToString();
+          }
         } else {
           // For update and delete the id must already be numeric, because it forms part of the
           // WHERE key.
