@@ -388,8 +388,13 @@ namespace BrameLix.BRL
             "   id_cfd                      = " + IdParaSQL(IdCFD);
                 cnx.ExecuteNonQuery(cmd);
 
-                // Only withholding and transfer rows are deleted before the lists are re-inserted.
-                // Other-tax rows are not deleted here before their insert loop below.
+                // Withholding, transfer and other-tax rows are deleted before the lists are re-inserted.
+                cmd =
+ " delete from " +
+            "  cfd_otros_impuestos where " +
+            "   id_cfd               = " + IdParaSQL(IdCFD);
+                cnx.ExecuteNonQuery(cmd);
+
                 cmd =
  " delete from " +
             "  cfd_impuestos_retenciones where " +
@@ -448,7 +453,7 @@ namespace BrameLix.BRL
 
         /// <summary>
         /// Child rows are deleted before the summary row, which is the order needed if the child
-        /// tables reference cfd_impuestos. Other-tax rows are not deleted here.
+        /// tables reference cfd_impuestos. Other-tax rows are deleted here too.
         /// </summary>
         public Boolean Borrar(DAConexion cnx)
         {
@@ -473,6 +478,11 @@ namespace BrameLix.BRL
                 cmd =
  " delete from " +
             "  cfd_impuestos_traslados where " +
+            "   id_cfd               = " + IdParaSQL(IdCFD);
+                cnx.ExecuteNonQuery(cmd);
+                cmd =
+ " delete from " +
+            "  cfd_otros_impuestos where " +
             "   id_cfd               = " + IdParaSQL(IdCFD);
                 cnx.ExecuteNonQuery(cmd);
                 cmd =
