@@ -67,8 +67,8 @@ namespace BrameLix.BRL
         }
 
         /// <summary>
-        /// Stored in the factorTrasIva column. Insertar quotes it as text, while Modificar writes
-        /// it as a number.
+        /// Stored in the factorTrasIva column. Insertar and Modificar both quote it as
+        /// text.
         /// </summary>
         public String FactorTraslado
         {
@@ -299,7 +299,7 @@ namespace BrameLix.BRL
                          "           tasa                  = " + DAUtileriasSQL.NumeroParaSQL(this.Tasa) + ", " +
                          "           importe               = " + DAUtileriasSQL.NumeroParaSQL(this.Importe) + ", " +
                          "           base                  = " + DAUtileriasSQL.NumeroParaSQL(this.Base) + ", " +
-                         "           factorTrasIva         = " + DAUtileriasSQL.NumeroParaSQL(this.FactorTraslado) + ", " +
+                         "           factorTrasIva         = " + DAUtileriasSQL.CadenaParaSQL(this.FactorTraslado) + ", " +
                          "           id_usr                = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) + ", " +
                          "           f_m                   = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) +
                          " where    id_cfd                = " + DAUtileriasSQL.NumeroParaSQL(this.IdCFD) + " " +
