@@ -161,7 +161,7 @@ namespace BrameLix.BRL
                 // stored values.
                 cmdSQL = @"
  update   cfd_plantillas_xsd
-     set      xml_plantilla    = " + DAUtileriasSQL.CadenaParaSQL(XMLPlantilla) 
+     set      xml_plantilla    = " + DAUtileriasSQL.CadenaParaSQL(XMLPlantilla.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "")) 
        +@",           id_usr           = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario)
        +@",          f_m              = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now)
        +@" where    id_CFD           = " + DAUtileriasSQL.NumeroParaSQL(IdCFD)
