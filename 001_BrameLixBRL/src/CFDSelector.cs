@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using BrameLix.DAL;
 
 namespace BrameLix.BRL
@@ -128,7 +129,8 @@ namespace BrameLix.BRL
                           "   left join    sucursales t3 on t3.id_compania = t1.id_compania and t3.id_sucursal = t1.id_sucursal " +
                           "   join         asociados t4 on t1.id_asociado  = t4.id_asociado " +
                           "   and          t1.esta_timbrado = 0 " +
-                          "   and          t1.version in( '3.0' , '3.2' ) ";
+                          "   and          t1.version in( '3.0' , '3.2' ) " +
+                          "   join         c_Moneda t9 on t1.id_moneda = t9.ID ";
                 }
                 else
                 {
@@ -143,7 +145,8 @@ namespace BrameLix.BRL
                           "   left join    sucursales t3 on t3.id_compania = t1.id_compania and t3.id_sucursal = t1.id_sucursal " +
                           "   join         asociados t4 on t1.id_asociado = t4.id_asociado " +
                           "   and          t1.esta_timbrado = 0 " +
-                          "   and          t1.version = '3.2' ";
+                          "   and          t1.version = '3.2' " +
+                          "   join         c_Moneda t9 on t1.id_moneda = t9.ID ";
                 }
 
                 return cadena;
@@ -151,8 +154,22 @@ namespace BrameLix.BRL
         }
 
         /// <summary>
-        /// Runs cmdSQL and builds one CFD per row. The columns read here must exist in the query,
-        /// or the reader throws. desc_moneda is the only lookup guarded against a missing column.
+        /// The value of the named column, or "" when the query does not select it.
+        /// </summary>
+        private static String LeerTextoOpcional(DbDataReader dr, String columna)
+        {
+            for (int i = 0; i < dr.FieldCount; i++)
+            {
+                if (String.Equals(dr.GetName(i), columna, StringComparison.OrdinalIgnoreCase))
+                    return dr[i].ToString();
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Runs cmdSQL and builds one CFD per row. Most columns read here must exist in the query,
+        /// or the reader throws. desc_moneda, FormaPago, the cadena columns and MontoPago are left
+        /// empty when missing.
         /// </summary>
         private List<CFD> CargarLista(DAConexion cnx,
                                       Boolean cargarEmisor,
@@ -192,11 +209,11 @@ namespace BrameLix.BRL
                     {
                         // Formatting to "dd/MM/yyyy HH:mm:ss" and parsing back drops anything
                         // below the second. For example, 10:15:30.750 becomes 10:15:30. If the
-                        // current culture cannot parse that pattern, the catch stores the raw
-                        // column value instead.
+                        // value cannot be converted, the catch stores the raw column value
+                        // instead.
                         DateTime dtTmp = Convert.ToDateTime(dr["fecha"]);
-                        string strTmp = dtTmp.ToString("dd/MM/yyyy HH:mm:ss");
-                        nRegistro.Registro.Fecha = Convert.ToDateTime(strTmp);
+                        string strTmp = dtTmp.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                        nRegistro.Registro.Fecha = DateTime.ParseExact(strTmp, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                     }
                     catch
                     {
@@ -219,7 +236,7 @@ namespace BrameLix.BRL
                     {
                         nRegistro.Registro.Moneda = "";
                     }
-                    nRegistro.Registro.FormaDePago = dr["FormaPago"].ToString();
+                    nRegistro.Registro.FormaDePago = LeerTextoOpcional(dr, "FormaPago");
                     nRegistro.Registro.NumeroCertificado = dr["numero_certificado"].ToString();
                     nRegistro.Registro.Certificado = dr["certificado"].ToString();
                     nRegistro.Registro.CondicionesDePago = dr["condiciones_de_pago"].ToString();
@@ -235,12 +252,12 @@ namespace BrameLix.BRL
                     // "1"; false and DBNull both give "0".
                     nRegistro.Registro.PagoEnParcialidades = dr["pago_en_parcialidades"].ToString()=="True" ? "1" : "0";
                     nRegistro.Registro.RefID = dr["timbre_id"].ToString();
-                    nRegistro.Registro.cadena1 = dr["cadena1"].ToString();
-                    nRegistro.Registro.cadena2 = dr["cadena2"].ToString();
-                    nRegistro.Registro.cadena3 = dr["cadena3"].ToString();
-                    nRegistro.Registro.cadena4 = dr["cadena4"].ToString();
-                    nRegistro.Registro.cadena5 = dr["cadena5"].ToString();
-                    nRegistro.Registro.MontoPago = dr["MontoPago"].ToString();
+                    nRegistro.Registro.cadena1 = LeerTextoOpcional(dr, "cadena1");
+                    nRegistro.Registro.cadena2 = LeerTextoOpcional(dr, "cadena2");
+                    nRegistro.Registro.cadena3 = LeerTextoOpcional(dr, "cadena3");
+                    nRegistro.Registro.cadena4 = LeerTextoOpcional(dr, "cadena4");
+                    nRegistro.Registro.cadena5 = LeerTextoOpcional(dr, "cadena5");
+                    nRegistro.Registro.MontoPago = LeerTextoOpcional(dr, "MontoPago");
                     nRegistro.Registro.EstatusCancelado = dr["estatus_cancelacion"].ToString();
                     // Dates that may be empty are kept as null instead of being cast, because
                     // casting DBNull to DateTime throws. f_r and f_m are cast directly and must
