@@ -150,15 +150,16 @@ namespace BrameLix.BRL
                 cmdSQL += "              id_cp, ";
                 cmdSQL += "              id_merc, ";
                 cmdSQL += "              id_mercancia, ";
+                cmdSQL += "              id_CantTransp, ";
                 cmdSQL += "              Cantidad,  ";
                 cmdSQL += "              IDOrigen,  ";
                 cmdSQL += "              IDDestino,  ";
                 cmdSQL += "              CvesTransporte) ";
-                // The id obtained in Validar is not in the column list, so whatever id the table
-                // assigns applies.
+                // The id obtained in Validar is stored in id_CantTransp.
                 cmdSQL += " values ( " + DAUtileriasSQL.NumeroParaSQL(idCP) + ", ";
                 cmdSQL += "          " + DAUtileriasSQL.NumeroParaSQL(idMerc) + ", ";
                 cmdSQL += "          " + DAUtileriasSQL.NumeroParaSQL(idMercancia) + ", ";
+                cmdSQL += "          " + DAUtileriasSQL.NumeroParaSQL(idCantidadTransp) + ", ";
                 // Zero or negative Cantidad is stored as null. A positive one is sent as a quoted
                 // decimal.ToString() under the current culture, so a comma decimal separator would
                 // reach SQL as written.
