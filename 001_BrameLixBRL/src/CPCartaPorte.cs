@@ -474,7 +474,7 @@ namespace BrameLix.BRL
 				cadenaOriginal += atr.Value.Trim() + "|";
 
 			}
-			if (!string.IsNullOrEmpty(CPTotalDistRec.ToString()))
+			if (CPTotalDistRec != 0)
 			{
 				atr = doc.CreateAttribute("TotalDistRec");
 				atr.Value = CPTotalDistRec.ToString();
@@ -688,9 +688,12 @@ namespace BrameLix.BRL
 					// This step leaves Domicilio and returns to the Ubicacion.
 					nodo = (XmlElement)nodo.ParentNode;
 				}
-				// This step returns from the Ubicacion to Ubicaciones. It runs even when no
+				// This step returns from the Ubicacion to Ubicaciones. It runs only when a
 				// Ubicacion element was created in this iteration.
-				nodo = (XmlElement)nodo.ParentNode;
+				if (!string.IsNullOrEmpty(ubicacion.TipoUbicacion))
+				{
+					nodo = (XmlElement)nodo.ParentNode;
+				}
 			}
 			// This step climbs from Ubicaciones back to the CartaPorte root so that Mercancias
 			// becomes its sibling.
@@ -1794,8 +1797,8 @@ namespace BrameLix.BRL
 
 		/// <summary>
 		/// Normalizes a value for the XML and the chain. Null becomes "". Form feed, newline,
-		/// carriage return and tab each become a space. The five XML special characters become
-		/// entities. The result is trimmed and runs of spaces are folded into one. For example, "
+		/// carriage return and tab each become a space. XML special characters are kept as they
+		/// are. The result is trimmed and runs of spaces are folded into one. For example, "
 		/// a\t\tb " gives "a b".
 		/// </summary>
 		private string FormatearDatoParaCFD(string dato)
@@ -1811,13 +1814,8 @@ namespace BrameLix.BRL
             dato = dato.Replace("\r", " "); //Retorno de carro
             dato = dato.Replace("\t", " "); //Tabulador
 
-            // The ampersand must be replaced before the other entities. Otherwise the "&" inside
-            // "&lt;" and the other entities would itself be escaped again.
-            dato = dato.Replace("&", "&amp;");
-            dato = dato.Replace("\"", "&quot;");
-            dato = dato.Replace("<", "&lt;");
-            dato = dato.Replace(">", "&gt;");
-            dato = dato.Replace("'", "&apos;");
+            // XML special characters are kept as they are. The XML writer escapes them when the
+            // document is serialized.
 
             #endregion
 
