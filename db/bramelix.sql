@@ -234,7 +234,7 @@ CREATE TABLE cfd_cp_CantidadTransporta (id_cp int NOT NULL, id_merc int NOT NULL
   Cantidad decimal(18,6) NULL, IDOrigen varchar(20), IDDestino varchar(20), CvesTransporte varchar(10),
   PRIMARY KEY (id_cp, id_merc, id_mercancia, id_CantTransp));
 CREATE TABLE cfd_cp_GuiaIdent (id_cp int NOT NULL, id_merc int NOT NULL, id_mercancia int NOT NULL, id_GuiaIdent int NOT NULL DEFAULT 0,
-  Numero int, Descrip varchar(1000), Peso decimal(18,6) NULL, PRIMARY KEY (id_cp, id_merc, id_mercancia, id_GuiaIdent));
+  Numero varchar(30), Descrip varchar(1000), Peso decimal(18,6) NULL, PRIMARY KEY (id_cp, id_merc, id_mercancia, id_GuiaIdent));
 CREATE TABLE cfd_cp_Pedimentos (id_cp int NOT NULL, id_merc int NOT NULL, id_mercancia int NOT NULL, id_Ped int NOT NULL DEFAULT 0,
   Pedimento varchar(50), PRIMARY KEY (id_cp, id_merc, id_mercancia, id_Ped));
 CREATE TABLE cfd_cp_Autotransporte (id_autotransporte int NOT NULL PRIMARY KEY, id_cp int, id_merc int, PermSCT varchar(20),

@@ -147,15 +147,17 @@ namespace BrameLix.BRL
 				comando += "              id_cp,";
 				comando += "              id_merc,";
 				comando += "              id_mercancia,";
+				comando += "              id_GuiaIdent,";
 				comando += "              Numero, ";
 				comando += "              Descrip, ";
 				comando += "              Peso) " ;
 				comando += " values ( " + DAUtileriasSQL.NumeroParaSQL(idCP) + ", ";
 				comando += "          " + DAUtileriasSQL.NumeroParaSQL(idMerc) + ", ";
 				comando += "          " + DAUtileriasSQL.NumeroParaSQL(idMercancia) + ", ";
-				// The Numero column takes IdMercanciaGuias, which may be the id just generated,
-				// not NumeroGuiaIdentificacion.
+				// The id_GuiaIdent column takes IdMercanciaGuias, which may be the id just generated;
+				// the Numero column takes NumeroGuiaIdentificacion.
 				comando += "          " + DAUtileriasSQL.NumeroParaSQL(this.IdMercanciaGuias) + ", ";
+				comando += "          " + DAUtileriasSQL.CadenaParaSQL(this.NumeroGuiaIdentificacion) + ", ";
 				comando += "          " + DAUtileriasSQL.CadenaParaSQL(this.DescripGuiaIdentificacion) + ", ";
 				// An empty weight is stored as SQL null rather than an empty string.
 				if(this.PesoGuiaIdentificacion != "")
