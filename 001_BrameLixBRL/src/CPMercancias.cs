@@ -486,6 +486,7 @@ namespace BrameLix.BRL
                     sqlQuery = " insert into cfd_cp_Mercancia (" +
                                 "              id_cp," +
                                 "              id_merc," +
+                                "              id_mercancia," +
                                 "              BienesTransp, " +
                                 "              ClaveSTCC, " +
                                 "              Descripcion, " +
@@ -509,6 +510,7 @@ namespace BrameLix.BRL
                                 "              NumPiezas)" +
                                 " values ( " + DAUtileriasSQL.NumeroParaSQL(idCP) + "," +
                                 "           " + DAUtileriasSQL.NumeroParaSQL(idMerc) + "," +
+                                "           " + DAUtileriasSQL.NumeroParaSQL(this.idMercancia) + "," +
                                 "           " + DAUtileriasSQL.CadenaParaSQL(this.MBienesTransp) + "," +
                                 "           " + DAUtileriasSQL.CadenaParaSQL(this.MClaveSTCC) + "," +
                                 "           " + DAUtileriasSQL.CadenaParaSQL(this.MDescripcion) + ", ";
