@@ -158,14 +158,16 @@ namespace BrameLix.BRL
                     // rollback.
                     miTransaccion = cnx.BeginTransaction();
 
-                    // idParte is assigned by Validar but never written to a column, so the row is
-                    // keyed only by idCP and idTipoFigura.
+                    // idParte, assigned by Validar when needed, is written together with idCP and
+                    // idTipoFigura.
                     sqlQuery = " insert into cfd_cp_ParteTransp (" +
                                 "              id_cp," +
                                 "              id_TFigura," +
+                                "              id_ParteTransp," +
                                 "              parteTransporte)" +
                                 " values ( " + DAUtileriasSQL.NumeroParaSQL(idCP) + "," +
                                 "           " + DAUtileriasSQL.NumeroParaSQL(idTipoFigura) + "," +
+                                "           " + DAUtileriasSQL.NumeroParaSQL(this.idParte) + "," +
                                 "           " + DAUtileriasSQL.CadenaParaSQL(this.ParteTransporte) + ")";
                     cnx.ExecuteNonQuery(sqlQuery);
 
