@@ -138,16 +138,18 @@ namespace BrameLix.BRL
                 {
                     miTransaccion = cnx.BeginTransaction();
 
-                    // The id assigned by Validar is not among these columns. Only the three parent
-                    // keys and the declaration text are stored.
+                    // The id assigned by Validar is stored together with the three parent
+                    // keys and the declaration text.
                     sqlQuery = " insert into cfd_cp_Pedimentos (" +
                                 "              id_cp," +
                                 "              id_merc," +
                                 "              id_mercancia," +
+                                "              id_Ped," +
                                 "              Pedimento)" +
                                 " values ( " + DAUtileriasSQL.NumeroParaSQL(idCP) + "," +
                                 "           " + DAUtileriasSQL.NumeroParaSQL(idMerc) + "," +
                                 "           " + DAUtileriasSQL.NumeroParaSQL(idMercancia) + "," +
+                                "           " + DAUtileriasSQL.NumeroParaSQL(this.idMercanciaPedimento) + "," +
                                 "           " + DAUtileriasSQL.CadenaParaSQL(this.Pedimento) + ")";
                     cnx.ExecuteNonQuery(sqlQuery);
 
