@@ -260,6 +260,7 @@ namespace BrameLix.BRL
                 // Insercion del encabezado
                 sql = " insert into cfd_cp_Ubicaciones (" +
                       "              id_cp," +
+                      "              id_ubicacion," +
                       "              TipoEstacion," +
                       "              DistanciaRecorrida," + 
                       "              TipoUbi," +
@@ -284,6 +285,7 @@ namespace BrameLix.BRL
                       "              CodigoPostal) " + 
                       " values ( " +
                       DAUtileriasSQL.NumeroParaSQL(idCP) + "," +
+                      "          " + DAUtileriasSQL.NumeroParaSQL(idUbicacion) + "," +
                       "          " + DAUtileriasSQL.CadenaParaSQL(TipoEstacion) + ", ";
 
                 // Se incluye validación de distancia recorrida
