@@ -427,6 +427,7 @@ namespace BrameLix.BRL
 
             try
             {
+                table = new DataTable();
                 InicializarTable();
 
                 if (eliminarInformacionPrevia)
