@@ -14,9 +14,8 @@ namespace BrameLix.BRL
 		{ 
 			private RegistroDatos registro;
 			/// <summary>
-			/// Filled only by the collection query. It is never cleared, so each
-			/// ConsultarPorCompania call on the same instance adds its rows to the ones already
-			/// held.
+			/// Filled only by the collection query. Each ConsultarPorCompania call clears it
+			/// before adding its rows.
 			/// </summary>
 			private List<RegistroDatos> registros;
 			private DAMensajesSistema mensajesSistema;
@@ -296,13 +295,13 @@ namespace BrameLix.BRL
 				}
 		}
 		/// <summary>
-		/// Each result wraps a row from registros. Rows left from earlier calls on this instance
-		/// are returned again.
+		/// Each result wraps a row from registros. Only rows found by this call are returned.
 		/// </summary>
 		public List<CompaniasArchivosRdlc> ConsultarPorCompania(DAConexion cnx)
 		{
 				List<CompaniasArchivosRdlc> listResult = new List<CompaniasArchivosRdlc>();
 				CompaniasArchivosRdlc CompaniasRdlcRegistroTmp;
+				registros.Clear();
 				if(Consultar(cnx, true, string.Empty, registro.IdCompania))
 				{
 						foreach(RegistroDatos rd in registros)
