@@ -387,10 +387,9 @@ namespace BrameLix.BRL
 					query = query + " and serie             = " + DAUtileriasSQL.CadenaParaSQL(Serie);
 
 
-					// The folio_inicial condition is added only when FolioFinal is non-empty, not
-					// when FolioInicial is. Leaving FolioFinal empty lets one lookup match several
-					// starting folios.
-					if (FolioFinal != String.Empty)
+					// The folio_inicial condition is added only when FolioInicial is non-empty.
+					// Leaving FolioInicial empty lets one lookup match several starting folios.
+					if (FolioInicial != String.Empty)
 					{
 						query = query + " and folio_inicial     = " + DAUtileriasSQL.NumeroParaSQL(FolioInicial);
 					}
@@ -614,8 +613,11 @@ namespace BrameLix.BRL
 					" delete from " +
 					"folios_sat";
 
-				cnx.DbCommand.CommandText = query;
-				cnx.DbCommand.ExecuteNonQuery();
+				if (eliminarInformacionPrevia)
+				{
+					cnx.DbCommand.CommandText = query;
+					cnx.DbCommand.ExecuteNonQuery();
+				}
 
 
 
@@ -701,8 +703,9 @@ namespace BrameLix.BRL
 
 
 				//Proceso Final
+				Boolean seCopio = true;
 				try { this.BulkCopy(cnx); }
-				catch (Exception ex) { msjs.RegistrarMensaje(ex.Message); }
+				catch (Exception ex) { seCopio = false; msjs.RegistrarMensaje(ex.Message); }
 
 				// The per-line messages are gathered in msjs because Modificar calls Validar,
 				// which clears mensajesSistema on every line. They are copied back only at the
@@ -717,7 +720,7 @@ namespace BrameLix.BRL
 				}
 
 
-				return true;
+				return seCopio;
 			}
 			catch (Exception error)
 			{

@@ -118,7 +118,7 @@ namespace BrameLix.Tests
             Assert.Equal(1, BD.Cuenta("folios_sat", "rfc = '" + RFCPrevio + "'"));
         }
 
-        // SqlClient no deja a SqlBulkCopy sin transacción propia en una conexión con transacción local: la importación lo reporta y no carga nada.
+        // SqlClient no deja a SqlBulkCopy sin transacción propia en una conexión con transacción local: la importación lo reporta, no carga nada y devuelve false.
         [Fact]
         public void EnTransaccionDeLaConexionLaCopiaMasivaSeRechazaYElRollbackRestauraLosFolios()
         {
@@ -127,7 +127,7 @@ namespace BrameLix.Tests
             {
                 Assert.True(cnx.BeginTransaction());
                 FoliosSAT folios = new FoliosSAT();
-                Assert.True(folios.Sincronizar(cnx, Archivo(RFC + "|990001|2024|A|1|500"), false, true));
+                Assert.False(folios.Sincronizar(cnx, Archivo(RFC + "|990001|2024|A|1|500"), false, true));
                 Assert.Equal("Unexpected existing transaction.", folios.MensajesSistema.UltimoMensaje());
                 Assert.Equal(0, DAUtileriasSQL.NumeroRegistrosExistentes(cnx, "folios_sat", "1 = 1"));
                 cnx.RollbackTransaction();
