@@ -330,13 +330,14 @@ namespace BrameLix.BRL
             bool habilitadaTransaccion = false;
 
             // When no ProductosCP row exists for this product and company, Insertar runs first.
-            // Its result is not checked, and the update below always runs afterwards.
+            // If it fails Modificar returns false; otherwise the update below runs afterwards.
             if (!ValidarCP(cnx,TipoAfectacionBD.Modificacion))
             {
                 // Insertar opens and closes its own transaction and writes any failure to
-                // mensajesSistema. The update that follows may then record a further message or
-                // succeed on the newly inserted row.
-                Insertar(cnx);
+                // mensajesSistema. On success the update that follows runs on the newly
+                // inserted row.
+                if (!Insertar(cnx))
+                    return false;
             }
 
             try
