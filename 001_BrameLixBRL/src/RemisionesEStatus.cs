@@ -33,6 +33,7 @@ namespace BrameLix.BRL
             }
             public void Inicializar()
             {
+                idEstatus = "";
                 descripcion = "";
                 idUsr = "";
                 // Both dates start at the moment the object is created, so a record that was never
