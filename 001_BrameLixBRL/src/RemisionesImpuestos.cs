@@ -440,6 +440,10 @@ namespace BrameLix.BRL
                 cmdSQL = " delete from   remisiones_impuestos_traslados" +
                     " where  id_remision              = " + IdRemision;
                 cnx.ExecuteNonQuery(cmdSQL);
+                // Borrar Otros Impuestos
+                cmdSQL = " delete from   remisiones_otros_impuestos" +
+                    " where  id_remision              = " + IdRemision;
+                cnx.ExecuteNonQuery(cmdSQL);
 
                 // Borrar Cabezero
                 cmdSQL = " delete from   remisiones_impuestos" +
