@@ -382,6 +382,7 @@ namespace BrameLix.BRL
                 {
                     registro.IdRemision = dr["id_remision"].ToString();
                     registro.IdRegistroRetencion = dr["id_registro_retencion"].ToString();
+                    registro.idRegistroConcepto = dr["id_registro_concepto"].ToString();
                     registro.Impuesto = dr["impuesto"].ToString();
                     registro.Tasa = dr["tasa"].ToString();
                     registro.Importe = dr["importe"].ToString();
