@@ -277,9 +277,13 @@ namespace BrameLix.BRL
                 if (tipoAfectacionBD == TipoAfectacionBD.Insercion)
                 {
                     // The next number is scoped to this IdRemision, so numbering starts fresh for
-                    // each note. If IdRemision is not numeric, this long.Parse throws out of
-                    // Validar, because it is outside the outer try.
-                    IdRegistroTraslado = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_traslado", "remisiones_impuestos_traslados", " id_remision               = " + long.Parse(IdRemision)).ToString();
+                    // each note. If IdRemision is not numeric, no number is assigned; the
+                    // IdRemision check above has already reported the error.
+                    long idRemisionNumero;
+                    if (long.TryParse(IdRemision, out idRemisionNumero))
+                    {
+                        IdRegistroTraslado = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro_traslado", "remisiones_impuestos_traslados", " id_remision               = " + idRemisionNumero).ToString();
+                    }
                 }
                 else
                 {
