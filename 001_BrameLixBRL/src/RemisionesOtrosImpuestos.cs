@@ -273,10 +273,13 @@ namespace BrameLix.BRL
             {
                 if (tipoAfectacionBD == TipoAfectacionBD.Insercion)
                 {
-                    // Numbered per note. This long.Parse is outside the outer try, so a bad
-                    // IdRemision throws out of Validar.
-                    IdRegistroImpuesto = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro", "Remisiones_otros_impuestos", 
-                        " id_Remision               = " + long.Parse(IdRemision)).ToString();
+                    // Numbered per note. A bad IdRemision is already reported above.
+                    long idRemision;
+                    if (long.TryParse(IdRemision, out idRemision))
+                    {
+                        IdRegistroImpuesto = DAUtileriasSQL.ObtenerSiguienteId(cnx, "id_registro", "Remisiones_otros_impuestos", 
+                            " id_Remision               = " + idRemision).ToString();
+                    }
                 }
                 else
                 {
@@ -468,9 +471,9 @@ namespace BrameLix.BRL
 
         #region Consultar
         /// <summary>
-        /// Filters only on IdRemision. If a note has several records, the loop overwrites this
-        /// instance each time, so the last row returned wins. If there are no rows, the old values
-        /// stay and it returns true.
+        /// Filters on IdRemision, and on IdRegistroImpuesto when it is given. If several records
+        /// match, the loop overwrites this instance each time, so the last row returned wins. If
+        /// there are no rows, the old values stay and it returns true.
         /// </summary>
         public bool Consultar(DAConexion cnx)
         {
@@ -483,6 +486,8 @@ namespace BrameLix.BRL
                 #region SQL
                 string cmdSQL = " select   t1.* from     remisiones_otros_impuestos t1" +
                                 " where    id_remision                = " + DAUtileriasSQL.NumeroParaSQL(IdRemision);
+                if (DAUtileriasSIS.ObjectToString(IdRegistroImpuesto).Trim() != "")
+                    cmdSQL += " and      id_registro  = " + DAUtileriasSQL.NumeroParaSQL(IdRegistroImpuesto);
                 #endregion
                 DataTable dtDatos = cnx.CrearDataTable(cmdSQL);
                 foreach (DataRow drDatos in dtDatos.Rows)
