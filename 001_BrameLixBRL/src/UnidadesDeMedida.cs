@@ -272,11 +272,16 @@ namespace BrameLix.BRL
 
                 DataTable dt = cnx.CrearDataTable(cmdSQL);
 
-                // Only the first row is used, and only some columns are copied. Compania, tipo,
-                // patron, magnitud, id_usr and f_r keep their previous values.
+                // Only the first row is used.
                 foreach (DataRow dr in dt.Rows)
                 {
                     registro.IdUnidadMedida = dr["id_unidad_medida"].ToString();
+                    registro.IdCompania = dr["id_compania"].ToString();
+                    registro.TipoUnidadMedida = dr.IsNull("tipo_unidad_medida") ? DAL.TiposUnidadesMedida.NoAsignado : (DAL.TiposUnidadesMedida)Convert.ToInt32(dr["tipo_unidad_medida"]);
+                    registro.PatronDeMedida = dr["patron_de_medida"].ToString();
+                    registro.Magnitud = dr["magnitud"].ToString();
+                    registro.IdUsr = dr["id_usr"].ToString();
+                    if (!dr.IsNull("f_r")) { registro.FR = Convert.ToDateTime(dr["f_r"]); }
                     registro.ClaveUnidad = dr["id_ClaveUnidad"].ToString();
                     registro.Nombre = dr["Nombre"].ToString();
                     registro.Simbolo = dr["simbolo"].ToString();
