@@ -177,9 +177,9 @@ namespace BrameLix.BRL
         }
 
         /// <summary>
-        /// Replaces all of the user's branch and contract links with the given company links,
+        /// Replaces all of the user's branch and company links with the given company links,
         /// inside one transaction. Any failed insert rolls back both deletes. The list holds
-        /// UsuariosCompanias, so contract rows are removed but not recreated here.
+        /// UsuariosCompanias, so branch rows are removed but not recreated here.
         /// </summary>
         public bool AplicarMasivo(DAConexion cnx, string idUsuario, List<UsuariosCompanias> listaUsuariosCompanias)
         {
@@ -201,7 +201,7 @@ namespace BrameLix.BRL
                 cnx.ExecuteNonQuery(cmdSQL);
 
                 cmdSQL = " delete from " +
-                         "    usuarios_contratos " +
+                         "    usuarios_companias " +
                          " where " +
                          "    id_usuario = " + DAUtileriasSQL.NumeroParaSQL(idUsuario);
 
