@@ -269,7 +269,10 @@ namespace BrameLix.BRL
                 oUsuariosContratos.IdUsuario = UsuarioE.IdUsuario;
                 oUsuariosContratos.IdContrato = idContrato; 
 
-                oUsuariosContratos.Insertar(cnx);
+                if (!oUsuariosContratos.Insertar(cnx))
+                {
+                    throw new Exception(oUsuariosContratos.MensajesSistema.ObtenerStringMensajes());
+                }
 
                 if (huboCnx) cnx.CommitTransaction();
                 return true;
