@@ -110,7 +110,7 @@ namespace BrameLix.BRL
                     oRemision.Registro.CFDOriginal.Consultar(cnx);
                     oRemision.Registro.CFD.IdCFD = oRemision.Registro.IdCFD;
                     oRemision.Registro.CFD.Consultar(cnx);
-                    oRemision.Registro.NotaCredito.IdCFD = oRemision.Registro.IdCFD;
+                    oRemision.Registro.NotaCredito.IdCFD = oRemision.Registro.IdNotaCredito;
                     oRemision.Registro.NotaCredito.Consultar(cnx);
 
                     if (cargarEmisor) oRemision.Registro.Emisor.Consultar(cnx);
