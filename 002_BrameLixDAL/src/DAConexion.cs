@@ -158,7 +158,8 @@ namespace BrameLix.DAL
     /// <returns>Primer valor del resultado</returns>
     public int ExecuteScalar(string cmdSQL) {
       dbCommand.CommandText = cmdSQL;
-      return (int)dbCommand.ExecuteScalar();
+      object resultado = dbCommand.ExecuteScalar();
+      return (resultado == null || resultado == DBNull.Value) ? 0 : Convert.ToInt32(resultado);
     }
 
 
