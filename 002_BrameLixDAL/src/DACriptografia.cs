@@ -346,56 +346,67 @@ namespace BrameLix.DAL
         }
         /// <summary>
         /// Joins a .cer and an encrypted PKCS#8 .key into a PFX in a temp file, reloads it and
-        /// returns the path of a PEM temp file. The caller owns the returned file, and the PFX path
-        /// is not returned.
+        /// returns the path of a PEM temp file. The caller owns the returned file. The PFX temp file
+        /// is deleted, and so is the PEM file when the call fails.
         /// </summary>
         public static string GenerarArchivoPKCS12(string filePathArchivoCer,string filePathArchivoKey,string claveKey, string clavePKCS12)
         {
             string filePathPKCS12 = Path.GetTempFileName();
             string filePathArchivoPem = Path.GetTempFileName();
-
-            Chilkat.Cert payerCert = new Chilkat.Cert();
-
-            Chilkat.PrivateKey privKey = new Chilkat.PrivateKey();
-
-            // Load the payer's un-encrypted X509v3 DER certificate.
-            if (payerCert.LoadFromFile(filePathArchivoCer))
+            try
             {
+                Chilkat.Cert payerCert = new Chilkat.Cert();
 
-                // The key must open with claveKey before it can be attached; otherwise Chilkat's
-                // log is thrown.
-                if (privKey.LoadPkcs8EncryptedFile(filePathArchivoKey, claveKey))
+                Chilkat.PrivateKey privKey = new Chilkat.PrivateKey();
+
+                // Load the payer's un-encrypted X509v3 DER certificate.
+                if (payerCert.LoadFromFile(filePathArchivoCer))
                 {
-                    payerCert.SetPrivateKey(privKey);
+
+                    // The key must open with claveKey before it can be attached; otherwise Chilkat's
+                    // log is thrown.
+                    if (privKey.LoadPkcs8EncryptedFile(filePathArchivoKey, claveKey))
+                    {
+                        payerCert.SetPrivateKey(privKey);
+                    }
+                    else
+                    {
+                        throw new Exception(privKey.LastErrorText);                  
+                    }
+
+                    // Save the certificate + private key to a .pfx file
+                    // The private key is encrypted with a password we provide..
+                    if (!payerCert.ExportToPfxFile(filePathPKCS12, clavePKCS12, true))
+                    {
+                        // The third argument asks for the certificate chain to be included in the PFX.
+                        throw new Exception(payerCert.LastErrorText);
+                    }
+
+                    //Load the .pfx containing the key and cert
+                    Chilkat.Cert cert = new Chilkat.Cert();
+                    cert.LoadPfxFile(filePathPKCS12, clavePKCS12);
+
+                    // Export to a PEM formatted file.
+                    if (!cert.ExportCertPemFile(filePathArchivoPem))
+                    {
+                        throw new Exception("ERROR al exportar el archivo .PEM " +"\r\n" +cert.LastErrorText );                                        
+                    }
+                    return filePathArchivoPem;
+
                 }
                 else
                 {
-                    throw new Exception(privKey.LastErrorText);                  
+                    throw new Exception("No se pudo cargar el archivo: " + filePathArchivoCer);
                 }
-
-                // Save the certificate + private key to a .pfx file
-                // The private key is encrypted with a password we provide..
-                if (!payerCert.ExportToPfxFile(filePathPKCS12, clavePKCS12, true))
-                {
-                    // The third argument asks for the certificate chain to be included in the PFX.
-                    throw new Exception(payerCert.LastErrorText);
-                }
-
-                //Load the .pfx containing the key and cert
-                Chilkat.Cert cert = new Chilkat.Cert();
-                cert.LoadPfxFile(filePathPKCS12, clavePKCS12);
-
-                // Export to a PEM formatted file.
-                if (!cert.ExportCertPemFile(filePathArchivoPem))
-                {
-                    throw new Exception("ERROR al exportar el archivo .PEM " +"\r\n" +cert.LastErrorText );                                        
-                }
-                return filePathArchivoPem;
-
             }
-            else
+            catch
             {
-                throw new Exception("No se pudo cargar el archivo: " + filePathArchivoCer);
+                File.Delete(filePathArchivoPem);
+                throw;
+            }
+            finally
+            {
+                File.Delete(filePathPKCS12);
             }
         }
     }
