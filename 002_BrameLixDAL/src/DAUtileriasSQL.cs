@@ -179,15 +179,15 @@ namespace BrameLix.DAL
 
 					byte[] msgByte=(byte[]) dbReader[campoArchivo];
 
-					FileStream file=new FileStream(pathArchivo, FileMode.Append);
+					FileStream file=new FileStream(pathArchivo, FileMode.Create);
 					try
 					{
 						file.Write(msgByte, 0, msgByte.Length);
 						file.Close();
 					}
-					catch (Exception ex)
+					catch (Exception)
 					{
-						return ex.ToString();
+						throw;
 					}
 					return pathArchivo;
 				}
@@ -394,7 +394,14 @@ namespace BrameLix.DAL
 					"            set esta_timbrado = 0 " +
 					" where id_cfd      =  " + CadenaParaSQL(idCFD ?? "");
 			}
-			cnx.ExecuteNonQuery(cmdSQL);
+			try
+			{
+				cnx.ExecuteNonQuery(cmdSQL);
+			}
+			finally
+			{
+				cnx.Dispose();
+			}
 		}
 
 		public static int VigenciaCertificadoPorNumero(DAConexion cnx, string numeroCertificado)
