@@ -65,38 +65,38 @@ namespace BrameLix.DAL
 	
 		public string Servicio
 		{
-			get { return instancia.servicio;}
-			set { instancia.servicio=value; }
+			get { return this.servicio;}
+			set { this.servicio=value; }
 		}
 
 		public string IdUsuario
 		{
-			get { return instancia.idUsuario;}
-			set { instancia.idUsuario=value; }
+			get { return this.idUsuario;}
+			set { this.idUsuario=value; }
 		}
 
 		public string Usuario
 		{
-			get { return instancia.usuario;}
-			set { instancia.usuario=value; }
+			get { return this.usuario;}
+			set { this.usuario=value; }
 		}
 
 		public string IdLocalizacion
 		{
-			get { return instancia.idLocalizacion;}
-			set { instancia.idLocalizacion=value; }
+			get { return this.idLocalizacion;}
+			set { this.idLocalizacion=value; }
 		}
 
 		public string ClaveAcceso
 		{
-			get { return instancia.claveAcceso;}
-			set { instancia.claveAcceso=value; }
+			get { return this.claveAcceso;}
+			set { this.claveAcceso=value; }
 		}
 
 		public TipoServidorSQL TipoServidorSQL
 		{
-			get { return instancia.tipoServidorSQL; }
-			set { instancia.tipoServidorSQL=value; }
+			get { return this.tipoServidorSQL; }
+			set { this.tipoServidorSQL=value; }
 		}
 	}
 }
