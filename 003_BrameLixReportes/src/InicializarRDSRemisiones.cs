@@ -20,8 +20,9 @@ namespace BrameLix.Reportes
         {
             DACantidadConLetra ObjCantLetraD = new DACantidadConLetra();
             // The currency id comes from the delivery note itself. A note with no currency
-            // produces broken lookup queries in the next two lines.
+            // matches no currency in the lookups in the next two lines.
             string idMoneda = DAUtileriasSQL.EjecutarConsultaSQL(cnx, "select id_moneda from remisiones where id_remision = " + IdRemision);
+            if (string.IsNullOrWhiteSpace(idMoneda)) idMoneda = "NULL";
             string sep_decimal = DAUtileriasSQL.EjecutarConsultaSQL(cnx, "select descripcion from monedas where id_moneda = " + idMoneda);
             string catidad_con_letra = DAUtileriasSQL.EjecutarConsultaSQL(cnx, "select descripcion_cantidad_letra from monedas where id_moneda = " + idMoneda);
 
