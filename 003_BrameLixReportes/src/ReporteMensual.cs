@@ -142,10 +142,10 @@ namespace BrameLix.Reportes
                                 while (reader2.Read())
                                 {
                                     // The three lists are comma-joined in step, one entry per
-                                    // customs row ordered by date. The check uses folioPedimento,
-                                    // so a first number that failed to parse keeps the next row
-                                    // from getting commas.
-                                    if (folioPedimento.Trim() != "")
+                                    // customs row ordered by date. The check uses fechaPedimento,
+                                    // which every row fills, so each following row gets its
+                                    // commas.
+                                    if (fechaPedimento.Trim() != "")
                                     {
                                         folioPedimento += ",";
                                         fechaPedimento += ",";
