@@ -239,7 +239,7 @@ namespace ZenviRo.functions
                     cFD.TipoDeComprobante = GloTIPODECOMPROBANTE;
                     cFD.TipoComprobante33 = GloTIPODECOMPROBANTE;
                     cFD.PagoEnParcialiades = GloPAGOENPARCIALIDADES;
-                    cFD.LugarExpedicion = GloPAGOENPARCIALIDADES;
+                    cFD.LugarExpedicion = GloLUGAREXPEDICION;
                     cFD.CuentaPago = GlonumCtaPago;
                     cFD.Moneda = GloMONEDA;
                     cFD.UsoCFDI = GloUSOCFD;
