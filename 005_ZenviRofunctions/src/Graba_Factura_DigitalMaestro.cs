@@ -907,7 +907,7 @@ namespace ZenviRo.functions
                     paramtro15.Value = "";
                     comando.Parameters.Add(paramtro15);
 
-                    var paramtro16 = new SqlParameter("@UUIDSustitucion", SqlDbType.VarChar, 4);
+                    var paramtro16 = new SqlParameter("@UUIDSustitucion", SqlDbType.VarChar, 36);
                     paramtro16.Direction = ParameterDirection.Output;
                     paramtro16.Value = "";
                     comando.Parameters.Add(paramtro16);
