@@ -76,14 +76,6 @@ namespace ZenviRo.functions
                 // the else branch only reprints it instead of stamping a new one.
                 lindigital = (long)SP_DIMESIEXISTEFACTURADIGITAL(oClv_Factura, "M");
                 linmaestra = (long)SP_DIMESIEXISTEFACTURADIGITAL(Clv_FacturaRefacturacion, "M");
-                DBFuncion dBFuncion = new DBFuncion();
-                dBFuncion.agregarParametro("@ClvFacturaMaestro", SqlDbType.BigInt, Clv_FacturaRefacturacion);
-                // The earlier invoice is cancelled here, before the lindigital check and before
-                // the new CFD is built. It stays cancelled even if the existing invoice is only
-                // reprinted or the new insert later fails.
-                dBFuncion.consultaSinRetorno("CANCELA_FACTURASMAESTRA_PRINCIPAL");
-                Cancelacion_Factura_CFDMaestro cancelacion_Factura = new Cancelacion_Factura_CFDMaestro();
-                cancelacion_Factura.GetCancelacion_Factura_CFDMaestro(Clv_FacturaRefacturacion, "M", "");
                 if (lindigital == 0)
                 {
                     string locClasificacion = "";
@@ -237,7 +229,7 @@ namespace ZenviRo.functions
                     CFD.TipoDeComprobante = GloTIPODECOMPROBANTE;
                     CFD.TipoComprobante33 = GloTIPODECOMPROBANTE;
                     CFD.PagoEnParcialiades = GloPAGOENPARCIALIDADES;
-                    CFD.LugarExpedicion = GloPAGOENPARCIALIDADES;
+                    CFD.LugarExpedicion = GloLUGAREXPEDICION;
                     CFD.CuentaPago = GlonumCtaPago;
                     CFD.Moneda = GloMONEDA;
 
@@ -418,8 +410,8 @@ namespace ZenviRo.functions
                     }
                     catch (Exception ex)
                     {
-                        // Any failure while building concepts aborts the whole re-issue. This
-                        // happens after the earlier invoice has already been cancelled.
+                        // Any failure while building concepts aborts the whole re-issue. The
+                        // earlier invoice is not cancelled on this path.
                         log.Llenalog(ex.Source.ToString() + " " + ex.Message);
                         throw new Exception("DameFacDig_Parte_2_Maestro2 " + ex.Message, ex);
                     }
@@ -462,6 +454,12 @@ namespace ZenviRo.functions
                             // The new CFD is related to the new master invoice with tipo "M" and
                             // an empty series.
                             UPS_Inserta_Rel_FacturasCFD((long)oClv_Factura, GloClv_FacturaCFD, "", "M");
+                            // The earlier invoice is cancelled only once the new CFD is inserted.
+                            DBFuncion dBFuncion = new DBFuncion();
+                            dBFuncion.agregarParametro("@ClvFacturaMaestro", SqlDbType.BigInt, Clv_FacturaRefacturacion);
+                            dBFuncion.consultaSinRetorno("CANCELA_FACTURASMAESTRA_PRINCIPAL");
+                            Cancelacion_Factura_CFDMaestro cancelacion_Factura = new Cancelacion_Factura_CFDMaestro();
+                            cancelacion_Factura.GetCancelacion_Factura_CFDMaestro(Clv_FacturaRefacturacion, "M", "");
                         }
                     }
                     catch (Exception ex)
@@ -663,8 +661,8 @@ namespace ZenviRo.functions
             try
             {
                 long ClvFactura = 0;
-                // The lookup uses tipo "N" here, while the print and re-issue paths use "M".
-                ClvFactura = (long)SP_DIMESIEXISTEFACTURADIGITAL(oClv_Factura, "N");
+                // The lookup uses tipo "M", as the print and re-issue paths do.
+                ClvFactura = (long)SP_DIMESIEXISTEFACTURADIGITAL(oClv_Factura, "M");
                 if (ClvFactura == 0)
                 {
                     response.IdResult = 0;

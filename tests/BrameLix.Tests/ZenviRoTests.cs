@@ -57,7 +57,7 @@ namespace BrameLix.Tests
         }
 
         [Fact]
-        public void RefacturacionCancelaLaFacturaMaestraAnteriorYLlegaAlSello()
+        public void RefacturacionLlegaAlSelloYSinFacturaNuevaNoCancelaLaMaestraAnterior()
         {
             var maestro = new Graba_Factura_DigitalMaestro();
             maestro.UPS_Inserta_Rel_FacturasCFD(9, 5, "A", "M");
@@ -67,7 +67,7 @@ namespace BrameLix.Tests
 
             Assert.Equal(0, r.IdResult);
             Assert.StartsWith(Sello, NoGenerada(4, "M"));
-            Assert.Equal(0, maestro.SP_DIMESIEXISTEFACTURADIGITAL(9, "M"));
+            Assert.Equal(5, maestro.SP_DIMESIEXISTEFACTURADIGITAL(9, "M"));
         }
 
         [Fact]
@@ -120,7 +120,7 @@ namespace BrameLix.Tests
             yield return Caso("A1", (Func<ResultEntity>)(() => new Graba_Factura_DigitalGlobal().GetEnviaFacturaFiscal(6)));
             yield return Caso("A4", (Func<ResultEntity>)(() => new Graba_Factura_DigitalMaestro().GetEnviaFacturaFiscal(5)));
             yield return Caso("A4", (Func<ResultEntity>)(() => new Graba_Factura_DigitalMaestro_Viejo().GetEnviaFacturaFiscal(5)));
-            yield return Caso("A1", (Func<ResultEntity>)(() => new Graba_Factura_DigitalMaestro_Refacturacion().GetEnviaFacturaFiscal(6)));
+            yield return Caso("A4", (Func<ResultEntity>)(() => new Graba_Factura_DigitalMaestro_Refacturacion().GetEnviaFacturaFiscal(5)));
             yield return Caso("A3", (Func<ResultEntity>)(() => new Graba_Factura_DigitalPago().GetEnviaFacturaFiscalpago(2)));
             yield return Caso("A2", (Func<ResultEntity>)(() => new Graba_Factura_NotaMaestro().GetEnviaNotaCreditoMaestro(2)));
         }
