@@ -234,7 +234,7 @@ namespace ZenviRo.functions
                     ComprobanteFiscalDigital.TipoDeComprobante = GloTIPODECOMPROBANTE;
                     ComprobanteFiscalDigital.TipoComprobante33 = GloTIPODECOMPROBANTE;
                     ComprobanteFiscalDigital.PagoEnParcialiades = GloPAGOENPARCIALIDADES;
-                    ComprobanteFiscalDigital.LugarExpedicion = GloPAGOENPARCIALIDADES;
+                    ComprobanteFiscalDigital.LugarExpedicion = GloLUGAREXPEDICION;
                     ComprobanteFiscalDigital.CuentaPago = GlonumCtaPago;
                     ComprobanteFiscalDigital.Moneda = GloMONEDA;
                     ComprobanteFiscalDigital.UsoCFDI = GloUSOCFD;
