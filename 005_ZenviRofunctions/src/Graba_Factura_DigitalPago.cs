@@ -917,7 +917,8 @@ namespace ZenviRo.functions
 
         /// <summary>
         /// Re-sends an existing payment receipt by email. Errors are returned as IdResult 0 with
-        /// the inner exception's message instead of being thrown.
+        /// the inner exception's message, or the exception's own when it has none, instead of
+        /// being thrown.
         /// </summary>
         public softv.Entities.ResultEntity GetEnviaFacturaFiscalpago(Nullable<long> oClv_Factura)
         {
@@ -943,7 +944,7 @@ namespace ZenviRo.functions
 
 
                 resultado.IdResult = 0;
-                resultado.Message = ex.InnerException.Message;
+                resultado.Message = (ex.InnerException ?? ex).Message;
                 return resultado;
             }
             return resultado;
