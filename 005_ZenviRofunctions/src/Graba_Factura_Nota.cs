@@ -228,7 +228,7 @@ namespace ZenviRo.functions
                     CFDServ.TipoDeComprobante = GloTIPODECOMPROBANTE;
                     CFDServ.TipoComprobante33 = GloTIPODECOMPROBANTE;
                     CFDServ.PagoEnParcialiades = GloPAGOENPARCIALIDADES;
-                    CFDServ.LugarExpedicion = GloPAGOENPARCIALIDADES;
+                    CFDServ.LugarExpedicion = GloLUGAREXPEDICION;
                     CFDServ.CuentaPago = GlonumCtaPago;
                     CFDServ.Moneda = GloMONEDA;
                     CFDServ.UsoCFDI = GloUSOCFD;
@@ -500,8 +500,8 @@ namespace ZenviRo.functions
                             {
                                 conn.Open();
                             }                               
-                            // GloClv_FacturaCFD is not set in this branch, so the lookup uses
-                            // whatever value the instance already holds.
+                            // GloClv_FacturaCFD is taken from the existing document found above.
+                            GloClv_FacturaCFD = resExis.Value;
                             SqlCommand cmd = new SqlCommand("EXEC ObtienePDFFacturaFiscal " + GloClv_FacturaCFD.ToString());
                             cmd.CommandTimeout = 0;
                             cmd.Connection = conn;
