@@ -210,7 +210,7 @@ namespace ZenviRo.functions
                     cfd2.TipoDeComprobante = GloTIPODECOMPROBANTE;
                     cfd2.TipoComprobante33 = this.GloTIPODECOMPROBANTE;
                     cfd2.PagoEnParcialiades = this.GloPAGOENPARCIALIDADES;
-                    cfd2.LugarExpedicion = this.GloPAGOENPARCIALIDADES;
+                    cfd2.LugarExpedicion = this.GloLUGAREXPEDICION;
                     cfd2.CuentaPago = this.GlonumCtaPago;
                     cfd2.Moneda = this.GloMONEDA;
                     cfd2.UsoCFDI = this.GloUSOCFD;
@@ -451,9 +451,12 @@ namespace ZenviRo.functions
                     }
                     this.GloClv_FacturaCFD = 0L;
                     // IdCFD must parse as a number, or the exception leaves the stamped document
-                    // without its note link, because UPS_Inserta_Rel_FacturasCFD runs later.
+                    // without its note link.
                     this.GloClv_FacturaCFD = long.Parse(cfd2.IdCFD);
                     result.IdResult = new long?(this.GloClv_FacturaCFD);
+                    // Series is empty and type "T" matches the type used in the existence check,
+                    // so that later calls find this document.
+                    this.UPS_Inserta_Rel_FacturasCFD(oClv_Nota.Value, this.GloClv_FacturaCFD, "", "T");
                     if (this.GloClv_FacturaCFD > 0L && !flag)
                         enviarFactura.EnvioFactura(new long?(this.GloClv_FacturaCFD));
                     using (SqlConnection connection2 = new SqlConnection(this.ConnectionString))
@@ -501,9 +504,6 @@ namespace ZenviRo.functions
                                 ((DbDataReader)sqlDataReader).Close();
                         }
                     }
-                    // Series is empty and type "T" matches the type used in the existence check,
-                    // so that later calls find this document.
-                    this.UPS_Inserta_Rel_FacturasCFD(oClv_Nota.Value, this.GloClv_FacturaCFD, "", "T");
                     // Changes the culture of the whole current thread to es-MX with day-first
                     // short dates, affecting later parsing on this thread, including the decimal
                     // parses above.
