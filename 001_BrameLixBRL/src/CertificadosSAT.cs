@@ -480,12 +480,14 @@ namespace BrameLix.BRL
                     }
                 }
 
+                bool seCopio = true;
                 try
                 {
                     BulkCopy(cnx);
                 }
                 catch (Exception ex)
                 {
+                    seCopio = false;
                     oMensajes.RegistrarMensaje(ex.Message);
                 }
 
@@ -501,7 +503,7 @@ namespace BrameLix.BRL
                     oResponse.Close();
                 }
 
-                return true;
+                return seCopio;
             }
             catch (Exception ex)
             {
