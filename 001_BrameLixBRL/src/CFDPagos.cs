@@ -2689,12 +2689,8 @@ namespace BrameLix.BRL
 
             dato = dato.Replace("\t", " ");    // Eliminar los "tabuladores"
 
-            // Evita conflictos con la codificación XML y Unicode
-            dato = dato.Replace("&", "&amp;");
-            dato = dato.Replace("\"", "&quot;");
-            dato = dato.Replace("<", "&lt;");
-            dato = dato.Replace(">", "&gt;");
-            dato = dato.Replace("'", "&apos;");
+            // XML special characters are kept as they are. The XML writer escapes them when the
+            // document is serialized.
 
             // Elimina espacios extras al principio y al final del texto.
             dato = dato.Trim();
