@@ -71,8 +71,8 @@ namespace BrameLix.BRL
         }
 
         /// <summary>
-        /// Stored in the factorRetIva column. Insertar quotes it as text, while Modificar writes it
-        /// as a number.
+        /// Stored in the factorRetIva column. Insertar and Modificar both quote it as
+        /// text.
         /// </summary>
         public String FactorRetencion
         {
@@ -344,7 +344,7 @@ namespace BrameLix.BRL
                          "           tasa                  = " + DAUtileriasSQL.NumeroParaSQL(this.Tasa) + ", " +
                          "           importe               = " + DAUtileriasSQL.NumeroParaSQL(this.Importe) + ", " +
                          "           base                  = " + DAUtileriasSQL.NumeroParaSQL(this.Base) + ", " +
-                         "           factorRetIva         = " + DAUtileriasSQL.NumeroParaSQL(this.FactorRetencion) + ", " +
+                         "           factorRetIva         = " + DAUtileriasSQL.CadenaParaSQL(this.FactorRetencion) + ", " +
                          "           id_usr                = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) + ", " +
                          "           f_m                   = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) +
                          " where    id_cfd                = " + DAUtileriasSQL.NumeroParaSQL(this.IdCFD) + " " +
