@@ -657,7 +657,8 @@ namespace ZenviRo.functions
          }
         /// <summary>
         /// This resends an existing type "N" invoice by email. Errors are returned as IdResult 0
-        /// with the inner exception's message, not thrown.
+        /// with the inner exception's message, or the exception's own when it has none, not
+        /// thrown.
         /// </summary>
         public ResultEntity GetEnviaFacturaFiscal(long? oClv_Factura)
         {
@@ -680,7 +681,7 @@ namespace ZenviRo.functions
             catch (Exception ex)
             {
                 result.IdResult = 0;
-                result.Message = ex.InnerException.Message;
+                result.Message = (ex.InnerException ?? ex).Message;
                 return result;
             }
             return result;

@@ -811,7 +811,7 @@ namespace ZenviRo.functions
             catch (Exception ex)
             {
                 result.IdResult = 0;
-                result.Message =  ex.InnerException.Message;
+                result.Message = (ex.InnerException ?? ex).Message;
                 return result;
             }
 

@@ -677,8 +677,8 @@ namespace ZenviRo.functions
             {
                 response.IdResult = 0;
                 // The message comes from the inner exception, which the helpers in this class
-                // attach when they rethrow.
-                response.Message = ex.InnerException.Message;
+                // attach when they rethrow, or from the exception itself when it has none.
+                response.Message = (ex.InnerException ?? ex).Message;
                 return response;
             }
             return response;

@@ -978,10 +978,9 @@ namespace ZenviRo.functions
             catch (Exception ex)
             {
                 result.IdResult = new long?(0L);
-                // Only the inner exception's message is returned. Exceptions with no inner
-                // exception, such as those raised directly by EnvioFactura, throw
-                // NullReferenceException from this catch.
-                result.Message = ex.InnerException.Message;
+                // The inner exception's message is returned. Exceptions with no inner exception,
+                // such as those raised directly by EnvioFactura, return their own message.
+                result.Message = (ex.InnerException ?? ex).Message;
                 return result;
             }
             return result;
