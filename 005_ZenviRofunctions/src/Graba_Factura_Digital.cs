@@ -451,6 +451,10 @@ namespace ZenviRo.functions
                     // IdCFD is assigned by Insertar. long.Parse throws if it is empty.
                     GloClv_FacturaCFD = long.Parse(cFD.IdCFD);
                     result.IdResult = GloClv_FacturaCFD;
+                    // The bill is linked to the new CFD with an empty series and type "N". This is
+                    // the link that SP_DIMESIEXISTEFACTURADIGITAL later finds, which stops a
+                    // second stamp.
+                    UPS_Inserta_Rel_FacturasCFD((long)oClv_Factura, GloClv_FacturaCFD, "", "N");
                     if (GloClv_FacturaCFD > 0 && SalioMalo == false)
                     {
                         // The invoice is emailed only after a successful stamp with a positive id.
@@ -505,10 +509,6 @@ namespace ZenviRo.functions
                             if (reader != null) reader.Close();
                         }
                     }
-                    // The bill is linked to the new CFD with an empty series and type "N". This is
-                    // the link that SP_DIMESIEXISTEFACTURADIGITAL later finds, which stops a
-                    // second stamp.
-                    UPS_Inserta_Rel_FacturasCFD((long)oClv_Factura, GloClv_FacturaCFD, "", "N");
 
                     GloTxtUlt4DigCheque = "";
                     // This changes the culture of the whole thread, not just this call. Any later

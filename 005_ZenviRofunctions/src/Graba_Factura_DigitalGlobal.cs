@@ -561,12 +561,17 @@ namespace ZenviRo.functions
                 }
 
                 GloClv_FacturaCFD = 0;
-                // long.Parse throws if IdCFD is not numeric, which stops the mail, the PDF and the
-                // relation insert below.
+                // long.Parse throws if IdCFD is not numeric, which stops the relation insert, the
+                // mail and the PDF below.
                 GloClv_FacturaCFD = long.Parse(cFD.IdCFD);
 
 
                 result.IdResult = GloClv_FacturaCFD;
+
+                // This records which fiscal invoice belongs to the billing record. That link is
+                // what lets a later call find the invoice and take the reprint branch instead of
+                // stamping again.
+                UPS_Inserta_Rel_FacturasCFD(oClv_Factura.Value, GloClv_FacturaCFD, "", "G");
 
                 // On this path LocEstadoFactura is never "0", because that value is only set just
                 // before the early return. The email therefore goes out whenever a positive id was
@@ -629,11 +634,6 @@ namespace ZenviRo.functions
                             oReader.Close();
                     }
                 }
-
-                // This records which fiscal invoice belongs to the billing record. That link is
-                // what lets a later call find the invoice and take the reprint branch instead of
-                // stamping again.
-                UPS_Inserta_Rel_FacturasCFD(oClv_Factura.Value, GloClv_FacturaCFD, "", "G");
 
                 GloTxtUlt4DigCheque = "";
 

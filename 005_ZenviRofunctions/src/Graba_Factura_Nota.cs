@@ -418,6 +418,9 @@ namespace ZenviRo.functions
                     // triggers sending.
                     GloClv_FacturaCFD = Int64.Parse(CFDServ.IdCFD);
                     result.IdResult = GloClv_FacturaCFD;
+                    // The link between the note and the stamped document is stored right after the
+                    // stamp, before the sending and PDF steps, with an empty series and type "O".
+                    UPS_Inserta_Rel_FacturasCFD(oClv_Nota.Value, GloClv_FacturaCFD, "", "O");
                     // blnError is always false here, because the error path returns earlier.
                     // Sending depends only on a positive id.
                     if (GloClv_FacturaCFD > 0 && !blnError)
@@ -477,10 +480,6 @@ namespace ZenviRo.functions
                             if (reader != null) reader.Close();
                         }
                     }
-
-                    // The link between the note and the stamped document is stored after the PDF
-                    // step, with an empty series and type "O".
-                    UPS_Inserta_Rel_FacturasCFD(oClv_Nota.Value, GloClv_FacturaCFD, "", "O");
 
                     //Se modifica la cultura de SISTEMA
                     CultureInfo newCulture = new CultureInfo("es-MX"); //And you get the new date separator
