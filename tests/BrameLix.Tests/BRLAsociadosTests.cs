@@ -42,6 +42,9 @@ namespace BrameLix.Tests
                 Assert.Equal("72000", leido.Direcciones.Single().CodigoPostal);
                 Assert.Equal("0123456789", leido.Cuentas.Single().NumeroCuenta);
                 Assert.Single(new AsociadosSelector().ObtenerLista(cnx, "BRL Abarrotes", "", ""));
+                Asociados porClave = new Asociados();
+                Assert.True(porClave.ConsultarPorClaveyRFC(cnx, "", cliente.IdAsociado), porClave.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(cliente.IdAsociado, porClave.IdAsociado);
 
                 Asociados malo = Cliente("BRL RFC malo", "XYZ-123");
                 Assert.False(malo.Insertar(cnx));
@@ -50,6 +53,7 @@ namespace BrameLix.Tests
 
                 Assert.True(leido.Borrar(cnx), leido.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(0, BD.Cuenta("asociados_direcciones", "id_asociado = " + cliente.IdAsociado));
+                Assert.Equal(0, BD.Cuenta("asociados_cuentas", "id_asociado = " + cliente.IdAsociado));
             }
         }
 

@@ -1,12 +1,13 @@
 using System;
 using System.Linq;
+using System.Xml;
 using BrameLix.BRL;
 using BrameLix.DAL;
 using Xunit;
 
 namespace BrameLix.Tests
 {
-    // Catálogos de carta porte: figuras de transporte, autotransportes y sus seguros.
+    // Catálogos de carta porte: figuras de transporte, autotransportes y sus seguros; el complemento de carta porte.
     [Collection("BRL")]
     public class BRLCartaPorteTests
     {
@@ -71,6 +72,20 @@ namespace BrameLix.Tests
                 Assert.False(inexistente.Consultar(cnx));
                 Assert.Equal("No se encontraron registros para el IdSeguro 999999", inexistente.MensajesSistema.UltimoMensaje());
             }
+        }
+
+        [Fact]
+        public void ComplementoConservaLosCaracteresDelRFC_UbicacionSinTipoYDistanciaCero()
+        {
+            CPCartaPorte cartaPorte = new CPCartaPorte { CPVersion = "2.0", CPTranspInternac = "No" };
+            cartaPorte.Ubicaciones.Add(new CPUbicacion { TipoUbicacion = "Origen", RFCRemitenteDestinatario = "A&B010101AB1", CodigoPostal = "72000" });
+            cartaPorte.Ubicaciones.Add(new CPUbicacion { CodigoPostal = "06000" });
+
+            XmlDocument xml = cartaPorte.ObtenerXMLCFDi();
+
+            Assert.Equal("A&B010101AB1", ((XmlElement)xml.GetElementsByTagName("cartaporte20:Ubicacion")[0]).GetAttribute("RFCRemitenteDestinatario"));
+            Assert.Equal(new[] { "Ubicaciones", "Mercancias", "FiguraTransporte" }, xml.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.LocalName));
+            Assert.False(xml.DocumentElement.HasAttribute("TotalDistRec"));
         }
     }
 }

@@ -118,6 +118,20 @@ namespace BrameLix.Tests
             Assert.Equal(1, BD.Cuenta("folios_sat", "rfc = '" + RFCPrevio + "'"));
         }
 
+        [Fact]
+        public void SinEliminarLaInformacionPreviaLosFoliosPreviosSeConservan()
+        {
+            FolioPrevio();
+            TransactionScope transaccion = new TransactionScope();
+            using (DAConexion cnx = BD.Cnx())
+            using (transaccion)
+            {
+                FoliosSAT folios = new FoliosSAT();
+                Assert.True(folios.Sincronizar(cnx, Archivo(RFC + "|990001|2024|A|1|500"), false, false), folios.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(1, DAUtileriasSQL.NumeroRegistrosExistentes(cnx, "folios_sat", "rfc = '" + RFCPrevio + "'"));
+            }
+        }
+
         // SqlClient no deja a SqlBulkCopy sin transacción propia en una conexión con transacción local: la importación lo reporta, no carga nada y devuelve false.
         [Fact]
         public void EnTransaccionDeLaConexionLaCopiaMasivaSeRechazaYElRollbackRestauraLosFolios()

@@ -230,6 +230,11 @@ namespace BrameLix.Tests
                 CFD listado = Assert.Single(new CFDSelector().ObtenerLista(cnx, true, true, false, false, false, true, true, Timbrada.ToString(), CFDSelector.TipoAfectacion.Base));
                 Assert.Equal(Timbrada.ToString(), listado.IdCFD);
                 Assert.Equal(RfcReceptor, listado.Receptor.RFC);
+
+                // Guardada como recibo de pago se lista con la consulta de pagos, que no trae forma de pago ni cadenas.
+                Sql(cnx, "update cfd set tipo_cfd = 3 where id_cfd = @id", "id", Timbrada);
+                CFD pago = Assert.Single(new CFDSelector().ObtenerLista(cnx, false, false, false, false, false, false, false, Timbrada.ToString(), CFDSelector.TipoAfectacion.Pagos));
+                Assert.Equal("", pago.FormaDePago);
             }
         }
 

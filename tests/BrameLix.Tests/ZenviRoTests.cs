@@ -71,6 +71,28 @@ namespace BrameLix.Tests
         }
 
         [Fact]
+        public void NotaYaTimbradaDevuelveElPdfDeSuPropioDocumento()
+        {
+            new Graba_Factura_DigitalMaestro().UPS_Inserta_Rel_FacturasCFD(1, 2, "", "O");
+            try
+            {
+                ResultEntity r = new Graba_Factura_Nota().GetGraba_Factura_Nota(1, 0);
+
+                Assert.Equal("La factura fiscal ya existe", r.Message);
+                Assert.True(File.Exists(Path.Combine(Reportes, r.urlReporte ?? "")));
+            }
+            finally
+            {
+                using (var cn = new SqlConnection(ConfigurationManager.ConnectionStrings["NEWSOFTV"].ConnectionString))
+                using (var cmd = new SqlCommand("delete from Rel_FacturasCFD where Clv_Factura = 1 and Tipo = 'O'", cn))
+                {
+                    cn.Open();
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        [Fact]
         public void FacturaSinDatosFiscalesDevuelveMenosUno()
         {
             ResultEntity r = new Graba_Factura_Digital().GetGraba_Factura_Digital(2);
