@@ -310,22 +310,6 @@ CREATE TABLE remisiones_cambios (id_registro int NOT NULL PRIMARY KEY, id_compan
   KEY (id_remision));
 
 DELIMITER //
-CREATE TRIGGER cfd_cp_Ubicaciones_id BEFORE INSERT ON cfd_cp_Ubicaciones FOR EACH ROW IF NEW.id_ubicacion = 0 THEN
-  SET NEW.id_ubicacion = (SELECT IFNULL(MAX(id_ubicacion), 0) + 1 FROM cfd_cp_Ubicaciones WHERE id_cp = NEW.id_cp); END IF //
-CREATE TRIGGER cfd_cp_Mercancia_id BEFORE INSERT ON cfd_cp_Mercancia FOR EACH ROW IF NEW.id_mercancia = 0 THEN
-  SET NEW.id_mercancia = (SELECT IFNULL(MAX(id_mercancia), 0) + 1 FROM cfd_cp_Mercancia WHERE id_cp = NEW.id_cp AND id_merc = NEW.id_merc); END IF //
-CREATE TRIGGER cfd_cp_CantidadTransporta_id BEFORE INSERT ON cfd_cp_CantidadTransporta FOR EACH ROW IF NEW.id_CantTransp = 0 THEN
-  SET NEW.id_CantTransp = (SELECT IFNULL(MAX(id_CantTransp), 0) + 1 FROM cfd_cp_CantidadTransporta
-    WHERE id_cp = NEW.id_cp AND id_merc = NEW.id_merc AND id_mercancia = NEW.id_mercancia); END IF //
-CREATE TRIGGER cfd_cp_GuiaIdent_id BEFORE INSERT ON cfd_cp_GuiaIdent FOR EACH ROW IF NEW.id_GuiaIdent = 0 THEN
-  SET NEW.id_GuiaIdent = (SELECT IFNULL(MAX(id_GuiaIdent), 0) + 1 FROM cfd_cp_GuiaIdent
-    WHERE id_cp = NEW.id_cp AND id_merc = NEW.id_merc AND id_mercancia = NEW.id_mercancia); END IF //
-CREATE TRIGGER cfd_cp_Pedimentos_id BEFORE INSERT ON cfd_cp_Pedimentos FOR EACH ROW IF NEW.id_Ped = 0 THEN
-  SET NEW.id_Ped = (SELECT IFNULL(MAX(id_Ped), 0) + 1 FROM cfd_cp_Pedimentos
-    WHERE id_cp = NEW.id_cp AND id_merc = NEW.id_merc AND id_mercancia = NEW.id_mercancia); END IF //
-CREATE TRIGGER cfd_cp_ParteTransp_id BEFORE INSERT ON cfd_cp_ParteTransp FOR EACH ROW IF NEW.id_ParteTransp = 0 THEN
-  SET NEW.id_ParteTransp = (SELECT IFNULL(MAX(id_ParteTransp), 0) + 1 FROM cfd_cp_ParteTransp
-    WHERE id_cp = NEW.id_cp AND id_TFigura = NEW.id_TFigura); END IF //
 CREATE PROCEDURE sp_ActualizarCancelacion(IN p_id_cfd int, IN p_id_pago int, IN p_monto decimal(18,6), IN p_saldo_anterior decimal(18,6),
   IN p_saldo_nuevo decimal(18,6), IN p_descripcion varchar(1000), IN p_id_usr int)
 BEGIN
