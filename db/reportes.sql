@@ -1,4 +1,4 @@
--- Tables that only the report table adapters (003_BrameLixReportes, DataSet BrameLixi) or BRL classes written for the
+-- Tables that only the report table adapters (BrameLix.Reportes, DataSet BrameLixi) or BRL classes written for the
 -- gaps name; loaded after bramelix.sql, so IF NOT EXISTS leaves a table it already makes as it is.
 
 CREATE TABLE IF NOT EXISTS c_UsoCFDI (id_UsoCFDI varchar(10) NOT NULL PRIMARY KEY, descripcion varchar(255));

@@ -5,11 +5,11 @@
 #   scripts/start.sh [Clase.]Funcion clave [clave2|tipo]   e.g. scripts/start.sh Graba_Factura_Digital.GetGraba_Factura_Digital 1
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
-host="$root/005_ZenviRofunctions/host"
+host="$root/ZenviRo.functions/host"
 cd "$root"
 # paths the code joins with backslashes stay as they are
 export MONO_IOMAP=all
-for p in 005_ZenviRofunctions/host/ZenviRo.host.csproj stubs/sqlserver/SqlServerStandIn.csproj stubs/pac/PacStandIn.csproj stubs/smtp/SmtpSink.csproj; do
+for p in ZenviRo.functions/host/ZenviRo.host.csproj stubs/sqlserver/SqlServerStandIn.csproj stubs/pac/PacStandIn.csproj stubs/smtp/SmtpSink.csproj; do
   out=$(dotnet build "$p" -nologo -v q 2>&1) || { echo "$out" >&2; exit 1; }
 done
 scripts/services.sh start
