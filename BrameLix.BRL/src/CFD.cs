@@ -787,8 +787,7 @@ namespace BrameLix.BRL
                 DataTable moneda = ComandoSQLParametros.CrearDataTable(cnx, " select id_Moneda from c_Moneda where ID = @m", "m", int.Parse(IdMoneda));
                 registro.Moneda = moneda.Rows.Count > 0 ? moneda.Rows[0][0].ToString() : "";
             }
-            // Several builders put the partial-payment flag here; only a postal code is a place of issue.
-            if (!System.Text.RegularExpressions.Regex.IsMatch(registro.LugarExpedicion, "^[0-9]{5}$"))
+            if (registro.LugarExpedicion == "")
                 registro.LugarExpedicion = Emisor.CodigoPostalExpedicion != "" ? Emisor.CodigoPostalExpedicion : Emisor.CodigoPostal;
             if (registro.UsoCFDI == "")
                 registro.UsoCFDI = Receptor.UsoCFDI;
