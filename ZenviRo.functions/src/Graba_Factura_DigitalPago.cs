@@ -325,7 +325,7 @@ namespace ZenviRo.functions
                                     {
                                         string nombrearchivo = System.Guid.NewGuid().ToString() + ".pdf";
                                         string archivo = locRuta + "/Reportes/" + nombrearchivo;
-                                        byte[] Imagen = (byte[])((IDataRecord)reader)[0];
+                                        byte[] Imagen = (byte[])reader[0];
                                         // The name is a fresh GUID, so OpenOrCreate always creates
                                         // a new file and never overwrites another request's PDF.
                                         System.IO.FileStream fs = new System.IO.FileStream(archivo, System.IO.FileMode.OpenOrCreate);
@@ -392,7 +392,7 @@ namespace ZenviRo.functions
                                 {
                                     string nombrearchivo = System.Guid.NewGuid().ToString() + ".pdf";
                                     string archivo = locRuta + "/Reportes/" + nombrearchivo;
-                                    byte[] Imagen = (byte[])((IDataRecord)reader)[0];
+                                    byte[] Imagen = (byte[])reader[0];
                                     System.IO.FileStream fs = new System.IO.FileStream(archivo, System.IO.FileMode.OpenOrCreate);
                                     fs.Write(Imagen, 0, Imagen.Length);
                                     fs.Close();
@@ -884,7 +884,7 @@ namespace ZenviRo.functions
                             {
                                 string nombrearchivo = System.Guid.NewGuid().ToString() + ".pdf";
                                 string archivo = locRuta + "/Reportes/" + nombrearchivo;
-                                byte[] Imagen = (byte[])((IDataRecord)reader)[0];
+                                byte[] Imagen = (byte[])reader[0];
                                 System.IO.FileStream fs = new System.IO.FileStream(archivo, System.IO.FileMode.OpenOrCreate);
                                 fs.Write(Imagen, 0, Imagen.Length);
                                 fs.Close();
