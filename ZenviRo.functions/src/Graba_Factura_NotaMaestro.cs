@@ -4,7 +4,6 @@ using softv.Entities;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
@@ -64,11 +63,9 @@ namespace ZenviRo.functions
                 // locID_Compania_Mizart with long.Parse; an empty or non-numeric company id throws
                 // there.
                 Dime_Aque_Compania_FacturarleNOTAMaestro(oClv_Nota);
-                var oExisteFiscal = new long?(0);
                 // A nonzero value is the id of an already stamped document for this note, so the
                 // note is never stamped twice; the else branch only re-extracts its PDF.
-                oExisteFiscal = this.grabaFacMaes.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Nota, "T");
-                oExisteFiscal = new long?(oExisteFiscal.Value);
+                long oExisteFiscal = this.grabaFacMaes.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Nota, "T").Value;
                 if (oExisteFiscal == 0)
                 {
                     string totalConPuntos = "";
@@ -81,7 +78,6 @@ namespace ZenviRo.functions
                     string tasaIeps = "";
                     string fecha = "";
                     string totalImpuestos = "";
-                    decimal num1;
                     using (SqlConnection connection1 = new SqlConnection(this.ConnectionString))
                     {
                         try
@@ -93,71 +89,62 @@ namespace ZenviRo.functions
                             selectCommand.CommandTimeout = 0;
                             SqlParameter sqlParameter1 = new SqlParameter("@Clv_Nota", SqlDbType.BigInt);
                             sqlParameter1.Direction = ParameterDirection.Input;
-                            sqlParameter1.Value = (object)oClv_Nota;
+                            sqlParameter1.Value = oClv_Nota;
                             selectCommand.Parameters.Add(sqlParameter1);
                             SqlParameter sqlParameter2 = new SqlParameter("@TotalConPuntos", SqlDbType.Money);
                             sqlParameter2.Direction = ParameterDirection.Output;
-                            sqlParameter2.Value = (object)0;
+                            sqlParameter2.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter2);
                             SqlParameter sqlParameter3 = new SqlParameter("@SubTotal", SqlDbType.Money);
                             sqlParameter3.Direction = ParameterDirection.Output;
-                            sqlParameter3.Value = (object)0;
+                            sqlParameter3.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter3);
                             SqlParameter sqlParameter4 = new SqlParameter("@TotalSinPuntos", SqlDbType.Money);
                             sqlParameter4.Direction = ParameterDirection.Output;
-                            sqlParameter4.Value = (object)0;
+                            sqlParameter4.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter4);
                             SqlParameter sqlParameter5 = new SqlParameter("@Descuento", SqlDbType.Money);
                             sqlParameter5.Direction = ParameterDirection.Output;
-                            sqlParameter5.Value = (object)0;
+                            sqlParameter5.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter5);
                             SqlParameter sqlParameter6 = new SqlParameter("@iva", SqlDbType.Money);
                             sqlParameter6.Direction = ParameterDirection.Output;
-                            sqlParameter6.Value = (object)0;
+                            sqlParameter6.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter6);
                             SqlParameter sqlParameter7 = new SqlParameter("@ieps", SqlDbType.Money);
                             sqlParameter7.Direction = ParameterDirection.Output;
-                            sqlParameter7.Value = (object)0;
+                            sqlParameter7.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter7);
                             SqlParameter sqlParameter8 = new SqlParameter("@TasaIva", SqlDbType.Money);
                             sqlParameter8.Direction = ParameterDirection.Output;
-                            sqlParameter8.Value = (object)0;
+                            sqlParameter8.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter8);
                             SqlParameter sqlParameter9 = new SqlParameter("@TasaIeps", SqlDbType.Money);
                             sqlParameter9.Direction = ParameterDirection.Output;
-                            sqlParameter9.Value = (object)0;
+                            sqlParameter9.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter9);
                             SqlParameter sqlParameter10 = new SqlParameter("@Fecha", SqlDbType.DateTime);
                             sqlParameter10.Direction = ParameterDirection.Output;
-                            sqlParameter10.Value = (object)0;
+                            sqlParameter10.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter10);
                             SqlParameter sqlParameter11 = new SqlParameter("@TotalImpuestos", SqlDbType.Money);
                             sqlParameter11.Direction = ParameterDirection.Output;
-                            sqlParameter11.Value = (object)0;
+                            sqlParameter11.Value = 0;
                             selectCommand.Parameters.Add(sqlParameter11);
                             selectCommand.ExecuteNonQuery();
                             // Each money output is reformatted with two decimals, e.g. 1234.5
                             // becomes "1234.50". decimal.Parse uses the thread culture, and a
                             // DBNull output turns into an empty string and throws here.
-                            num1 = decimal.Parse(sqlParameter2.Value.ToString());
-                            totalConPuntos = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter3.Value.ToString());
-                            subTotal = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter4.Value.ToString());
-                            totalSinPuntos = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter5.Value.ToString());
-                            descuento = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter6.Value.ToString());
-                            iva = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter7.Value.ToString());
-                            ieps = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter8.Value.ToString());
-                            tasaIva = num1.ToString("0.00");
-                            num1 = decimal.Parse(sqlParameter9.Value.ToString());
-                            tasaIeps = num1.ToString("0.00");
+                            totalConPuntos = decimal.Parse(sqlParameter2.Value.ToString()).ToString("0.00");
+                            subTotal = decimal.Parse(sqlParameter3.Value.ToString()).ToString("0.00");
+                            totalSinPuntos = decimal.Parse(sqlParameter4.Value.ToString()).ToString("0.00");
+                            descuento = decimal.Parse(sqlParameter5.Value.ToString()).ToString("0.00");
+                            iva = decimal.Parse(sqlParameter6.Value.ToString()).ToString("0.00");
+                            ieps = decimal.Parse(sqlParameter7.Value.ToString()).ToString("0.00");
+                            tasaIva = decimal.Parse(sqlParameter8.Value.ToString()).ToString("0.00");
+                            tasaIeps = decimal.Parse(sqlParameter9.Value.ToString()).ToString("0.00");
                             fecha = sqlParameter10.Value.ToString();
-                            num1 = decimal.Parse(sqlParameter11.Value.ToString());
-                            totalImpuestos = num1.ToString("0.00");
+                            totalImpuestos = decimal.Parse(sqlParameter11.Value.ToString()).ToString("0.00");
                         }
                         catch (Exception ex)
                         {
@@ -173,76 +160,72 @@ namespace ZenviRo.functions
                     // lookup never leaves values from a previous note.
                     this.Usp_Ed_DameDatosFacDigNotaMaestro(oClv_Nota.Value, long.Parse(this.locID_Compania_Mizart));
                     DAConexion dbConnection = new DAConexion("HL", "sa", "sa");
-                    CFD cfd1 = new CFD();
-                    long? nullable1 = 0;
-                    nullable1 = oIden;
-                    CFD cfd2 = new CFD();
-                    cfd2.Inicializar();
-                    cfd2.TipoCFD = new CFD.TiposCFD?(CFD.TiposCFD.CFDI);
+                    CFD cfd = new CFD();
+                    cfd.Inicializar();
+                    cfd.TipoCFD = CFD.TiposCFD.CFDI;
                     // A branch id of "" or "0" means no branch, and the emitter is prepared from
                     // the company alone.
                     if (this.locID_Sucursal_Mizart.Length > 0 && this.locID_Sucursal_Mizart != "0")
-                        cfd2.PrepararDatosEmisorPorId(dbConnection, this.locID_Compania_Mizart, this.locID_Sucursal_Mizart, false);
+                        cfd.PrepararDatosEmisorPorId(dbConnection, this.locID_Compania_Mizart, this.locID_Sucursal_Mizart, false);
                     else
-                        cfd2.PrepararDatosEmisorPorId(dbConnection, this.locID_Compania_Mizart, false);
+                        cfd.PrepararDatosEmisorPorId(dbConnection, this.locID_Compania_Mizart, false);
                     // The receptor is looked up by the fiscal identity id returned from
                     // BusFacFiscalOledbMaestroNota, not by the note key.
-                    cfd2.PrepararDatosReceptorPorId(dbConnection, nullable1.ToString(), "1", "0");
-                    cfd2.EsNotaCredito = "1";
-                    cfd2.EsTimbrePrueba = this.TimbrePrueba;
-                    cfd2.Timbrador = CFD.PAC.MIZART;
-                    cfd2.Version = this.GloVERSON;
+                    cfd.PrepararDatosReceptorPorId(dbConnection, oIden.ToString(), "1", "0");
+                    cfd.EsNotaCredito = "1";
+                    cfd.EsTimbrePrueba = this.TimbrePrueba;
+                    cfd.Timbrador = CFD.PAC.MIZART;
+                    cfd.Version = this.GloVERSON;
                     // Only "USD" maps to currency id 2; every other currency code, including an
                     // empty one, is sent as id 1.
                     if (this.GloMONEDA == "USD")
-                        cfd2.IdMoneda = "2";
+                        cfd.IdMoneda = "2";
                     else
-                        cfd2.IdMoneda = "1";
-                    cfd2.FormaDePago = this.GloFORMADEPAGO;
-                    cfd2.CondicionesDePago = this.GloCONDICIONESDEPAGO;
-                    cfd2.SubTotal = subTotal;
-                    cfd2.Descuento = descuento;
-                    cfd2.MotivoDescuento = this.GloMOTIVODESCUENTO;
+                        cfd.IdMoneda = "1";
+                    cfd.FormaDePago = this.GloFORMADEPAGO;
+                    cfd.CondicionesDePago = this.GloCONDICIONESDEPAGO;
+                    cfd.SubTotal = subTotal;
+                    cfd.Descuento = descuento;
+                    cfd.MotivoDescuento = this.GloMOTIVODESCUENTO;
                     // Total uses the amount without points, not TotalConPuntos, which is read but
                     // not sent.
-                    cfd2.Total = totalSinPuntos;
-                    cfd2.MetodoDePago = this.GloMETODODEPAGO;
-                    cfd2.TipoDeComprobante = GloTIPODECOMPROBANTE;
-                    cfd2.TipoComprobante33 = this.GloTIPODECOMPROBANTE;
-                    cfd2.PagoEnParcialiades = this.GloPAGOENPARCIALIDADES;
-                    cfd2.LugarExpedicion = this.GloLUGAREXPEDICION;
-                    cfd2.CuentaPago = this.GlonumCtaPago;
-                    cfd2.Moneda = this.GloMONEDA;
-                    cfd2.UsoCFDI = this.GloUSOCFD;
+                    cfd.Total = totalSinPuntos;
+                    cfd.MetodoDePago = this.GloMETODODEPAGO;
+                    cfd.TipoDeComprobante = GloTIPODECOMPROBANTE;
+                    cfd.TipoComprobante33 = this.GloTIPODECOMPROBANTE;
+                    cfd.PagoEnParcialiades = this.GloPAGOENPARCIALIDADES;
+                    cfd.LugarExpedicion = this.GloLUGAREXPEDICION;
+                    cfd.CuentaPago = this.GlonumCtaPago;
+                    cfd.Moneda = this.GloMONEDA;
+                    cfd.UsoCFDI = this.GloUSOCFD;
                     // Relation type "01" ties this credit note to the UUID from
                     // Usp_Ed_DameDatosFacDigNotaMaestro; that UUID is set both as text and as the
                     // single list entry.
-                    cfd2.TipoRelacion = "01";
-                    cfd2.UUIDRelacionados = this.GloUUIDRel;
-                    cfd2.UUIDRel.Add(this.GloUUIDRel);
-                    cfd2.TipoCambio = this.GloTIPOCAMBIO;
-                    CFDRegimenesFiscales regimenesFiscales1 = new CFDRegimenesFiscales();
+                    cfd.TipoRelacion = "01";
+                    cfd.UUIDRelacionados = this.GloUUIDRel;
+                    cfd.UUIDRel.Add(this.GloUUIDRel);
+                    cfd.TipoCambio = this.GloTIPOCAMBIO;
+                    CFDRegimenesFiscales regimenesFiscales = new CFDRegimenesFiscales();
                     var regimenFiscal = this.Sp_DescripcionRegimen(this.GloREGIMEN);
                     // Exactly one regime entry is sent, with its description looked up from the
                     // regime id.
-                    regimenesFiscales1.IdRegimen = "1";
-                    regimenesFiscales1.IdCFD = "0";
-                    regimenesFiscales1.Regimen = regimenFiscal;
-                    cfd2.RegimenesFiscales.Add(regimenesFiscales1);
-                    cfd2.Impuestos.TotalImpuestosRetenidos = "0";
-                    cfd2.Impuestos.TotalImpuestosTrasladados = totalImpuestos;
-                    CFDImpuestosTraslados impuestosTraslados1 = new CFDImpuestosTraslados();
+                    regimenesFiscales.IdRegimen = "1";
+                    regimenesFiscales.IdCFD = "0";
+                    regimenesFiscales.Regimen = regimenFiscal;
+                    cfd.RegimenesFiscales.Add(regimenesFiscales);
+                    cfd.Impuestos.TotalImpuestosRetenidos = "0";
+                    cfd.Impuestos.TotalImpuestosTrasladados = totalImpuestos;
+                    CFDImpuestosTraslados impuestosTraslados = new CFDImpuestosTraslados();
                     using (SqlConnection connection2 = new SqlConnection(this.ConnectionString))
                     {
-                        SqlDataReader sqlDataReader = (SqlDataReader)null;
+                        SqlDataReader sqlDataReader = null;
                         try
                         {
                             if (connection2.State == ConnectionState.Closed)
                                 connection2.Open();
                             var cmdText = "exec DameFacDig_Parte_2NotaMaestro @Clv_Nota";
-                            nullable1 = oClv_Nota;
                             var selectCommand = new SqlCommand(cmdText);
-                            selectCommand.Parameters.AddWithValue("@Clv_Nota", (object)nullable1 ?? DBNull.Value);
+                            selectCommand.Parameters.AddWithValue("@Clv_Nota", (object)oClv_Nota ?? DBNull.Value);
                             selectCommand.CommandTimeout = 0;
                             selectCommand.Connection = connection2;
                             int num;
@@ -253,7 +236,7 @@ namespace ZenviRo.functions
                             // 4.
                             num = 1;
                             sqlDataReader = selectCommand.ExecuteReader();
-                            while (((DbDataReader)sqlDataReader).Read())
+                            while (sqlDataReader.Read())
                             {
                                 cfdConceptos = new CFDConceptos();
                                 // Columns are read by position from DameFacDig_Parte_2NotaMaestro:
@@ -261,154 +244,98 @@ namespace ZenviRo.functions
                                 // product key, 6 factor type, 7 IVA rate, 8 IVA amount, 9 IEPS
                                 // factor, 10 IEPS rate, 11 IEPS amount, 12 unit name, 13 unit id.
                                 // Reordering the procedure's columns breaks this mapping.
-                                cfdConceptos.Cantidad = ((IDataRecord)sqlDataReader)[0].ToString();
-                                cfdConceptos.NumeroIdentificacion = ((IDataRecord)sqlDataReader)[1].ToString();
-                                cfdConceptos.Descripcion = ((IDataRecord)sqlDataReader)[2].ToString();
-                                CFDConceptos cfdConceptos1 = cfdConceptos;
-                                num1 = decimal.Parse(((IDataRecord)sqlDataReader)[3].ToString());
-                                string str = num1.ToString("0.00");
-                                cfdConceptos1.ValorUnitario = str;
-                                CFDConceptos cfdConceptos2 = cfdConceptos;
-                                num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                string str11 = num1.ToString("0.00");
-                                cfdConceptos2.Importe = str11;
+                                cfdConceptos.Cantidad = sqlDataReader[0].ToString();
+                                cfdConceptos.NumeroIdentificacion = sqlDataReader[1].ToString();
+                                cfdConceptos.Descripcion = sqlDataReader[2].ToString();
+                                cfdConceptos.ValorUnitario = decimal.Parse(sqlDataReader[3].ToString()).ToString("0.00");
+                                cfdConceptos.Importe = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                 cfdConceptos.TrasladarIVA = "1";
                                 cfdConceptos.Descuento = "0";
-                                cfdConceptos.idClaveProdServ = ((IDataRecord)sqlDataReader)[5].ToString();
-                                cfdConceptos.TipoFactor = ((IDataRecord)sqlDataReader)[6].ToString();
-                                CFDConceptos cfdConceptos3 = cfdConceptos;
-                                num1 = decimal.Parse(((IDataRecord)sqlDataReader)[7].ToString());
-                                string str12 = num1.ToString("0.00");
-                                cfdConceptos3.TasaIVA = str12;
-                                CFDConceptos cfdConceptos4 = cfdConceptos;
-                                num1 = decimal.Parse(((IDataRecord)sqlDataReader)[8].ToString());
-                                string str13 = num1.ToString("0.00");
-                                cfdConceptos4.IVATRAS_Importe = str13;
-                                CFDConceptos cfdConceptos5 = cfdConceptos;
-                                num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                string str14 = num1.ToString("0.00");
-                                cfdConceptos5.Base = str14;
+                                cfdConceptos.idClaveProdServ = sqlDataReader[5].ToString();
+                                cfdConceptos.TipoFactor = sqlDataReader[6].ToString();
+                                cfdConceptos.TasaIVA = decimal.Parse(sqlDataReader[7].ToString()).ToString("0.00");
+                                cfdConceptos.IVATRAS_Importe = decimal.Parse(sqlDataReader[8].ToString()).ToString("0.00");
+                                cfdConceptos.Base = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                 // IEPS data is filled only when column 11 is positive. Otherwise
                                 // IEPS fields are zeroed and the IVA base is just the amount.
-                                if (double.Parse(((IDataRecord)sqlDataReader)[11].ToString()) > 0.0)
+                                if (double.Parse(sqlDataReader[11].ToString()) > 0.0)
                                 {
-                                    CFDConceptos cfdConceptos6 = cfdConceptos;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                    var str15 = num1.ToString("0.00");
-                                    cfdConceptos6.BaseIEPS = str15;
-                                    CFDConceptos cfdConceptos7 = cfdConceptos;
-                                    string str16;
+                                    cfdConceptos.BaseIEPS = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                     // With SumaSubtotalYIeps set, the IVA base includes the IEPS
                                     // amount, e.g. amount 100.00 with IEPS 8.00 gives base 108.00;
                                     // without it the base is 100.00.
                                     if (!this.SumaSubtotalYIeps)
                                     {
-                                        num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                        var num12 = decimal.Parse(num1.ToString());
-                                        str16 = num12.ToString("0.00");
+                                        cfdConceptos.BaseIVA = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                     }
                                     else
                                     {
-                                        var num12 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString()) + decimal.Parse(((IDataRecord)sqlDataReader)[11].ToString());
-                                        var num13 = decimal.Parse(num12.ToString());
-                                        str16 = num13.ToString("0.00");
+                                        cfdConceptos.BaseIVA = (decimal.Parse(sqlDataReader[4].ToString()) + decimal.Parse(sqlDataReader[11].ToString())).ToString("0.00");
                                     }
-                                    cfdConceptos7.BaseIVA = str16;
-                                    CFDConceptos cfdConceptos8 = cfdConceptos;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[11].ToString());
-                                    string str17 = num1.ToString("0.00");
-                                    cfdConceptos8.IEPSTRAS_Importe = str17;
-                                    CFDConceptos cfdConceptos9 = cfdConceptos;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[10].ToString());
-                                    string str18 = num1.ToString("0.00");
-                                    cfdConceptos9.TasaIEPS = str18;
-                                    cfdConceptos.FactorIEPS = ((IDataRecord)sqlDataReader)[9].ToString();
+                                    cfdConceptos.IEPSTRAS_Importe = decimal.Parse(sqlDataReader[11].ToString()).ToString("0.00");
+                                    cfdConceptos.TasaIEPS = decimal.Parse(sqlDataReader[10].ToString()).ToString("0.00");
+                                    cfdConceptos.FactorIEPS = sqlDataReader[9].ToString();
                                     cfdConceptos.TrasladarIEPS = "1";
                                 }
                                 else
                                 {
                                     cfdConceptos.BaseIEPS = "0";
-                                    CFDConceptos cfdConceptos6 = cfdConceptos;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                    string str15 = num1.ToString("0.00");
-                                    cfdConceptos6.BaseIVA = str15;
+                                    cfdConceptos.BaseIVA = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                     cfdConceptos.IEPSTRAS_Importe = "0";
                                     cfdConceptos.TrasladarIEPS = "0";
                                 }
-                                cfdConceptos.idUnidadMedida = ((IDataRecord)sqlDataReader)[13].ToString();
-                                cfdConceptos.UnidadMedida = ((IDataRecord)sqlDataReader)[12].ToString();
+                                cfdConceptos.idUnidadMedida = sqlDataReader[13].ToString();
+                                cfdConceptos.UnidadMedida = sqlDataReader[12].ToString();
                                 cfdConceptos.IVARET_Importe = "0";
                                 cfdConceptos.ISRRET_Importe = "0";
                                 // A transfer record is added only for a positive tax, so lines
                                 // with zero IVA or zero IEPS add no record for that tax and leave
                                 // a gap in the numbering.
-                                if (double.Parse(((IDataRecord)sqlDataReader)[8].ToString()) > 0.0)
+                                if (double.Parse(sqlDataReader[8].ToString()) > 0.0)
                                 {
-                                    impuestosTraslados1 = new CFDImpuestosTraslados();
-                                    impuestosTraslados1.IdRegistroTraslado = num.ToString();
-                                    impuestosTraslados1.Impuesto = "IVA";
-                                    CFDImpuestosTraslados impuestosTraslados2 = impuestosTraslados1;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[8].ToString());
-                                    string str19 = num1.ToString("0.00");
-                                    impuestosTraslados2.Importe = str19;
-                                    CFDImpuestosTraslados impuestosTraslados3 = impuestosTraslados1;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[7].ToString());
-                                    string str20 = num1.ToString("0.00");
-                                    impuestosTraslados3.Tasa = str20;
-                                    impuestosTraslados1.TasaOCuota = this.GloTIPOFACTOR;
-                                    impuestosTraslados1.IEPSTRAS_Importe = "0";
-                                    impuestosTraslados1.IVATRAS_Importe = "0";
-                                    CFDImpuestosTraslados impuestosTraslados4 = impuestosTraslados1;
-                                    string str21;
+                                    impuestosTraslados = new CFDImpuestosTraslados();
+                                    impuestosTraslados.IdRegistroTraslado = num.ToString();
+                                    impuestosTraslados.Impuesto = "IVA";
+                                    impuestosTraslados.Importe = decimal.Parse(sqlDataReader[8].ToString()).ToString("0.00");
+                                    impuestosTraslados.Tasa = decimal.Parse(sqlDataReader[7].ToString()).ToString("0.00");
+                                    impuestosTraslados.TasaOCuota = this.GloTIPOFACTOR;
+                                    impuestosTraslados.IEPSTRAS_Importe = "0";
+                                    impuestosTraslados.IVATRAS_Importe = "0";
                                     // This must follow the same SumaSubtotalYIeps rule as the
                                     // line's BaseIVA above, or the IVA transfer base and the
                                     // line's IVA base will disagree.
                                     if (!this.SumaSubtotalYIeps)
                                     {
-                                        num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                        var num12 = decimal.Parse(num1.ToString());
-                                        str21 = num12.ToString("0.00");
+                                        impuestosTraslados.Base = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
                                     }
                                     else
                                     {
-                                        var num12 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString()) + decimal.Parse(((IDataRecord)sqlDataReader)[11].ToString());
-                                        var num13 = decimal.Parse(num12.ToString());
-                                        str21 = num13.ToString("0.00");
+                                        impuestosTraslados.Base = (decimal.Parse(sqlDataReader[4].ToString()) + decimal.Parse(sqlDataReader[11].ToString())).ToString("0.00");
                                     }
-                                    impuestosTraslados4.Base = str21;
-                                    cfd2.Impuestos.Traslados.Add(impuestosTraslados1);
+                                    cfd.Impuestos.Traslados.Add(impuestosTraslados);
                                 }
-                                if (double.Parse(((IDataRecord)sqlDataReader)[11].ToString()) > 0.0)
+                                if (double.Parse(sqlDataReader[11].ToString()) > 0.0)
                                 {
-                                    impuestosTraslados1 = new CFDImpuestosTraslados();
-                                    impuestosTraslados1.IdRegistroTraslado = (num + 1).ToString();
-                                    impuestosTraslados1.Impuesto = "IEPS";
-                                    CFDImpuestosTraslados impuestosTraslados2 = impuestosTraslados1;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[11].ToString());
-                                    string str19 = num1.ToString("0.00");
-                                    impuestosTraslados2.Importe = str19;
-                                    CFDImpuestosTraslados impuestosTraslados3 = impuestosTraslados1;
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[10].ToString());
-                                    string str20 = num1.ToString("0.00");
-                                    impuestosTraslados3.Tasa = str20;
-                                    impuestosTraslados1.TasaOCuota = this.GloTIPOFACTOR;
-                                    impuestosTraslados1.FactorIepsTras = this.GloTIPOFACTOR;
-                                    impuestosTraslados1.IEPSTRAS_Importe = "0";
-                                    impuestosTraslados1.IVATRAS_Importe = "0";
-                                    CFDImpuestosTraslados impuestosTraslados4 = impuestosTraslados1;
+                                    impuestosTraslados = new CFDImpuestosTraslados();
+                                    impuestosTraslados.IdRegistroTraslado = (num + 1).ToString();
+                                    impuestosTraslados.Impuesto = "IEPS";
+                                    impuestosTraslados.Importe = decimal.Parse(sqlDataReader[11].ToString()).ToString("0.00");
+                                    impuestosTraslados.Tasa = decimal.Parse(sqlDataReader[10].ToString()).ToString("0.00");
+                                    impuestosTraslados.TasaOCuota = this.GloTIPOFACTOR;
+                                    impuestosTraslados.FactorIepsTras = this.GloTIPOFACTOR;
+                                    impuestosTraslados.IEPSTRAS_Importe = "0";
+                                    impuestosTraslados.IVATRAS_Importe = "0";
                                     // The IEPS transfer base is always the plain amount, whatever
                                     // SumaSubtotalYIeps says.
-                                    num1 = decimal.Parse(((IDataRecord)sqlDataReader)[4].ToString());
-                                    string str21 = num1.ToString("0.00");
-                                    impuestosTraslados4.Base = str21;
-                                    cfd2.Impuestos.Traslados.Add(impuestosTraslados1);
+                                    impuestosTraslados.Base = decimal.Parse(sqlDataReader[4].ToString()).ToString("0.00");
+                                    cfd.Impuestos.Traslados.Add(impuestosTraslados);
                                 }
                                 cfdConceptos.RetenerIVA = "0";
                                 cfdConceptos.RetenerISR = "0";
                                 // Every line is sent with tax object "03" and no retentions,
                                 // whatever the source row holds.
                                 cfdConceptos.ObjetoImp = "03";
-                                cfd2.Conceptos.Add(cfdConceptos);
+                                cfd.Conceptos.Add(cfdConceptos);
                                 num += 2;
                             }
                         }
@@ -422,24 +349,24 @@ namespace ZenviRo.functions
                                 connection2.Close();
                         }
                     }
-                    var flag = false;
+                    var blnError = false;
                     string LocObs = "";
-                    cfd2.Exportacion = "01";
-                    cfd2.idRegimen = this.GloREGIMEN;
+                    cfd.Exportacion = "01";
+                    cfd.idRegimen = this.GloREGIMEN;
 
                     try
                     {
                         // Insertar stamps and saves the document. On failure, only the first
                         // system message is logged to the failed-invoice table and the call
                         // returns with IdResult 0.
-                        if (!cfd2.Insertar(dbConnection, true, false, false))
+                        if (!cfd.Insertar(dbConnection, true, false, false))
                         {
-                            foreach (DAMensajesSistema.RegistroMensaje mensaje in cfd2.MensajesSistema.ListaMensajes)
+                            foreach (DAMensajesSistema.RegistroMensaje mensaje in cfd.MensajesSistema.ListaMensajes)
                             {
                                 LocObs = mensaje.TextoMensaje + " " + mensaje.Contexto;
                                 this.Inserta_Tbl_FacturasNoGeneradas(oClv_Nota, "T", LocObs);
-                                result.IdResult = new long?(0L);
-                                flag = true;
+                                result.IdResult = 0;
+                                blnError = true;
                                 result.Message = "Error al generar la factura fiscal";
                                 return result;
                             }
@@ -452,17 +379,17 @@ namespace ZenviRo.functions
                     this.GloClv_FacturaCFD = 0L;
                     // IdCFD must parse as a number, or the exception leaves the stamped document
                     // without its note link.
-                    this.GloClv_FacturaCFD = long.Parse(cfd2.IdCFD);
-                    result.IdResult = new long?(this.GloClv_FacturaCFD);
+                    this.GloClv_FacturaCFD = long.Parse(cfd.IdCFD);
+                    result.IdResult = this.GloClv_FacturaCFD;
                     // Series is empty and type "T" matches the type used in the existence check,
                     // so that later calls find this document.
                     this.UPS_Inserta_Rel_FacturasCFD(oClv_Nota.Value, this.GloClv_FacturaCFD, "", "T");
-                    if (this.GloClv_FacturaCFD > 0L && !flag)
-                        enviarFactura.EnvioFactura(new long?(this.GloClv_FacturaCFD));
+                    if (this.GloClv_FacturaCFD > 0L && !blnError)
+                        enviarFactura.EnvioFactura(this.GloClv_FacturaCFD);
                     using (SqlConnection connection2 = new SqlConnection(this.ConnectionString))
                     {
                         string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                        SqlDataReader sqlDataReader = (SqlDataReader)null;
+                        SqlDataReader sqlDataReader = null;
                         try
                         {
                             if (connection2.State == ConnectionState.Closed)
@@ -475,14 +402,14 @@ namespace ZenviRo.functions
                             // Each row gets a new GUID file name and overwrites urlReporte, so
                             // only the last row's file is returned. Write errors in this branch
                             // are swallowed, leaving urlReporte unset.
-                            while (((DbDataReader)sqlDataReader).Read())
+                            while (sqlDataReader.Read())
                             {
                                 try
                                 {
                                     var fileName = Guid.NewGuid().ToString() + ".pdf";
-                                    var str22 = baseDirectory + "/Reportes/" + fileName;
-                                    var buffer = (byte[])((IDataRecord)sqlDataReader)[0];
-                                    var fileStream = new FileStream(str22, FileMode.OpenOrCreate);
+                                    var filePath = baseDirectory + "/Reportes/" + fileName;
+                                    var buffer = (byte[])sqlDataReader[0];
+                                    var fileStream = new FileStream(filePath, FileMode.OpenOrCreate);
                                     fileStream.Write(buffer, 0, buffer.Length);
                                     fileStream.Close();
                                     result.urlReporte = fileName;
@@ -501,7 +428,7 @@ namespace ZenviRo.functions
                             if (connection2 != null)
                                 connection2.Close();
                             if (sqlDataReader != null)
-                                ((DbDataReader)sqlDataReader).Close();
+                                sqlDataReader.Close();
                         }
                     }
                     // Changes the culture of the whole current thread to es-MX with day-first
@@ -516,24 +443,24 @@ namespace ZenviRo.functions
                     using (SqlConnection connection2 = new SqlConnection(this.ConnectionString))
                     {
                         string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                        SqlDataReader sqlDataReader = (SqlDataReader)null;
+                        SqlDataReader sqlDataReader = null;
                         try
                         {
                             if (connection2.State == ConnectionState.Closed)
                                 connection2.Open();
                             SqlCommand selectCommand = new SqlCommand("EXEC ObtienePDFFacturaFiscal @Clv_FacturaCFD");
-                            selectCommand.Parameters.AddWithValue("@Clv_FacturaCFD", oExisteFiscal.Value);
+                            selectCommand.Parameters.AddWithValue("@Clv_FacturaCFD", oExisteFiscal);
                             selectCommand.CommandTimeout = 0;
                             selectCommand.Connection = connection2;
                             sqlDataReader = selectCommand.ExecuteReader();
-                            while (((DbDataReader)sqlDataReader).Read())
+                            while (sqlDataReader.Read())
                             {
                                 try
                                 {
                                     var fileName = Guid.NewGuid().ToString() + ".pdf";
-                                    var str22 = baseDirectory + "/Reportes/" + fileName;
-                                    var buffer = (byte[])((IDataRecord)sqlDataReader)[0];
-                                    var fileStream = new FileStream(str22, FileMode.OpenOrCreate);
+                                    var filePath = baseDirectory + "/Reportes/" + fileName;
+                                    var buffer = (byte[])sqlDataReader[0];
+                                    var fileStream = new FileStream(filePath, FileMode.OpenOrCreate);
                                     fileStream.Write(buffer, 0, buffer.Length);
                                     fileStream.Close();
                                     result.urlReporte = fileName;
@@ -553,19 +480,19 @@ namespace ZenviRo.functions
                             if (connection2 != null)
                                 connection2.Close();
                             if (sqlDataReader != null)
-                                ((DbDataReader)sqlDataReader).Close();
+                                sqlDataReader.Close();
                         }
                     }
                     // An existing document returns IdResult 0 like a failure; callers tell them
                     // apart by Message and by urlReporte.
-                    result.IdResult = new long?(0L);
+                    result.IdResult = 0;
                     result.Message = "La factura fiscal ya existe";
                     return result;
                 }
             }
             else
             {
-                result.IdResult = new long?(-1L);
+                result.IdResult = -1;
                 result.Message = "El contrato maestro no tiene datos fiscales";
             }
             return result;
@@ -573,17 +500,13 @@ namespace ZenviRo.functions
 
         public ResultEntity GetImprimeFacturaFiscalNotaMaestro(long? oClv_Nota)
         {
-            long? nullable1 = 0;
             ResultEntity result = new ResultEntity();
-            var nullable2 = this.grabaFacMaes.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Nota, "T");
-            nullable1 = new long?(nullable2.Value);
-            var nullable3 = nullable1;
-            var num1 = 0L;
+            long idCfd = this.grabaFacMaes.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Nota, "T").Value;
             // Only an exact zero means no stamped document; any other id is passed on to fetch its
             // PDF.
-            if (nullable3.GetValueOrDefault() == num1 & nullable3.HasValue)
+            if (idCfd == 0)
             {
-                result.IdResult = new long?(0L);
+                result.IdResult = 0;
                 result.Message = "La factura no se puede imprimir ya que no cuenta con folio fiscal";
                 return result;
             }
@@ -592,31 +515,30 @@ namespace ZenviRo.functions
                 using (SqlConnection connection = new SqlConnection(this.ConnectionString))
                 {
                     string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                    SqlDataReader sqlDataReader = (SqlDataReader)null;
+                    SqlDataReader sqlDataReader = null;
                     try
                     {
                         if (connection.State == ConnectionState.Closed)
                             connection.Open();
                         var cmdText = "EXEC ObtienePDFFacturaFiscal @Clv_FacturaCFD";
-                        nullable3 = nullable1;
                         SqlCommand selectCommand = new SqlCommand(cmdText);
-                        selectCommand.Parameters.AddWithValue("@Clv_FacturaCFD", (object)nullable3 ?? DBNull.Value);
+                        selectCommand.Parameters.AddWithValue("@Clv_FacturaCFD", idCfd);
                         selectCommand.CommandTimeout = 0;
                         selectCommand.Connection = connection;
                         sqlDataReader = selectCommand.ExecuteReader();
                         // IdResult stays null when the procedure returns no rows, since only a
                         // read row sets it to 1.
-                        while (((DbDataReader)sqlDataReader).Read())
+                        while (sqlDataReader.Read())
                         {
                             try
                             {
                                 var fileName = Guid.NewGuid().ToString() + ".pdf";
                                 var str = baseDirectory + "/Reportes/" + fileName;
-                                var buffer = (byte[])((IDataRecord)sqlDataReader)[0];
+                                var buffer = (byte[])sqlDataReader[0];
                                 var fileStream = new FileStream(str, FileMode.OpenOrCreate);
                                 fileStream.Write(buffer, 0, buffer.Length);
                                 fileStream.Close();
-                                result.IdResult = new long?(1L);
+                                result.IdResult = 1;
                                 result.urlReporte = fileName;
                                 result.Message = "La factura se imprimio correctamente";
                             }
@@ -635,7 +557,7 @@ namespace ZenviRo.functions
                         if (connection != null)
                             connection.Close();
                         if (sqlDataReader != null)
-                            ((DbDataReader)sqlDataReader).Close();
+                            sqlDataReader.Close();
                     }
                 }
 
@@ -661,15 +583,15 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@Clv_NOTA", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oClv_NOTA;
+                    sqlParameter1.Value = oClv_NOTA;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@ID_Compania_Mizart", SqlDbType.VarChar, 50);
                     sqlParameter2.Direction = ParameterDirection.Output;
-                    sqlParameter2.Value = (object)0;
+                    sqlParameter2.Value = 0;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     SqlParameter sqlParameter3 = new SqlParameter("@ID_Sucursal_Mizart", SqlDbType.VarChar, 50);
                     sqlParameter3.Direction = ParameterDirection.Output;
-                    sqlParameter3.Value = (object)"";
+                    sqlParameter3.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter3);
                     sqlCommand.ExecuteNonQuery();
                     this.locID_Compania_Mizart = sqlParameter2.Value.ToString();
@@ -716,77 +638,77 @@ namespace ZenviRo.functions
                     sqlCommand.CommandTimeout = 0;
                     SqlParameter sqlParameter1 = new SqlParameter("@CLV_NOTA", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oCLV_Nota;
+                    sqlParameter1.Value = oCLV_Nota;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@IDCOMPANIA", SqlDbType.Int);
                     sqlParameter2.Direction = ParameterDirection.Input;
-                    sqlParameter2.Value = (object)oCompania;
+                    sqlParameter2.Value = oCompania;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     SqlParameter sqlParameter3 = new SqlParameter("@FORMADEPAGO", SqlDbType.VarChar, 250);
                     sqlParameter3.Direction = ParameterDirection.Output;
-                    sqlParameter3.Value = (object)"";
+                    sqlParameter3.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter3);
                     SqlParameter sqlParameter4 = new SqlParameter("@CONDICIONESDEPAGO", SqlDbType.VarChar, 250);
                     sqlParameter4.Direction = ParameterDirection.Output;
-                    sqlParameter4.Value = (object)"";
+                    sqlParameter4.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter4);
                     SqlParameter sqlParameter5 = new SqlParameter("@MOTIVODESCUENTO", SqlDbType.VarChar, 250);
                     sqlParameter5.Direction = ParameterDirection.Output;
-                    sqlParameter5.Value = (object)"";
+                    sqlParameter5.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter5);
                     SqlParameter sqlParameter6 = new SqlParameter("@METODODEPAGO", SqlDbType.VarChar, 250);
                     sqlParameter6.Direction = ParameterDirection.Output;
-                    sqlParameter6.Value = (object)"";
+                    sqlParameter6.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter6);
                     SqlParameter sqlParameter7 = new SqlParameter("@TIPODECOMPROBANTE", SqlDbType.VarChar, 250);
                     sqlParameter7.Direction = ParameterDirection.Output;
-                    sqlParameter7.Value = (object)"";
+                    sqlParameter7.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter7);
                     SqlParameter sqlParameter8 = new SqlParameter("@PAGOENPARCIALIDADES", SqlDbType.VarChar, 250);
                     sqlParameter8.Direction = ParameterDirection.Output;
-                    sqlParameter8.Value = (object)"";
+                    sqlParameter8.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter8);
                     SqlParameter sqlParameter9 = new SqlParameter("@LUGAREXPEDICION", SqlDbType.VarChar, 250);
                     sqlParameter9.Direction = ParameterDirection.Output;
-                    sqlParameter9.Value = (object)"";
+                    sqlParameter9.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter9);
                     SqlParameter sqlParameter10 = new SqlParameter("@REGIMEN", SqlDbType.VarChar, 400);
                     sqlParameter10.Direction = ParameterDirection.Output;
-                    sqlParameter10.Value = (object)"";
+                    sqlParameter10.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter10);
                     SqlParameter sqlParameter11 = new SqlParameter("@MONEDA", SqlDbType.VarChar, 15);
                     sqlParameter11.Direction = ParameterDirection.Output;
-                    sqlParameter11.Value = (object)"";
+                    sqlParameter11.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter11);
                     SqlParameter sqlParameter12 = new SqlParameter("@VERSON", SqlDbType.VarChar, 15);
                     sqlParameter12.Direction = ParameterDirection.Output;
-                    sqlParameter12.Value = (object)"";
+                    sqlParameter12.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter12);
                     // numCtaPago, TIPOFACTOR, USOCFD and TIPOCAMBIO are limited to 4 characters,
                     // so longer values from the procedure come back truncated.
                     SqlParameter sqlParameter13 = new SqlParameter("@numCtaPago", SqlDbType.VarChar, 4);
                     sqlParameter13.Direction = ParameterDirection.Output;
-                    sqlParameter13.Value = (object)"";
+                    sqlParameter13.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter13);
                     SqlParameter sqlParameter14 = new SqlParameter("@TIPOFACTOR", SqlDbType.VarChar, 4);
                     sqlParameter14.Direction = ParameterDirection.Output;
-                    sqlParameter14.Value = (object)"";
+                    sqlParameter14.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter14);
                     SqlParameter sqlParameter15 = new SqlParameter("@USOCFD", SqlDbType.VarChar, 4);
                     sqlParameter15.Direction = ParameterDirection.Output;
-                    sqlParameter15.Value = (object)"";
+                    sqlParameter15.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter15);
                     SqlParameter sqlParameter16 = new SqlParameter("@FECHAFACTURA", SqlDbType.VarChar, 20);
                     sqlParameter16.Direction = ParameterDirection.Output;
-                    sqlParameter16.Value = (object)"";
+                    sqlParameter16.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter16);
                     SqlParameter sqlParameter17 = new SqlParameter("@TIPOCAMBIO", SqlDbType.VarChar, 4);
                     sqlParameter17.Direction = ParameterDirection.Output;
-                    sqlParameter17.Value = (object)"";
+                    sqlParameter17.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter17);
                     SqlParameter sqlParameter18 = new SqlParameter("@UUIDRel", SqlDbType.VarChar, 150);
                     sqlParameter18.Direction = ParameterDirection.Output;
-                    sqlParameter18.Value = (object)"";
+                    sqlParameter18.Value = "";
                     sqlCommand.Parameters.Add(sqlParameter18);
                     sqlCommand.ExecuteNonQuery();
                     this.GloFORMADEPAGO = sqlParameter3.Value.ToString();
@@ -834,11 +756,11 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@CLV_NOTA", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oClv_Factura;
+                    sqlParameter1.Value = oClv_Factura;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@ident", SqlDbType.Int);
                     sqlParameter2.Direction = ParameterDirection.Output;
-                    sqlParameter2.Value = (object)0;
+                    sqlParameter2.Value = 0;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     sqlCommand.ExecuteNonQuery();
                     // The output is an Int widened to long; a DBNull output becomes an empty
@@ -855,7 +777,7 @@ namespace ZenviRo.functions
                         sqlConnection.Close();
                 }
             }
-            return new long?(num);
+            return num;
         }
 
         /// <summary>
@@ -880,17 +802,17 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@Clv_Factura", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oCLV_FActura;
+                    sqlParameter1.Value = oCLV_FActura;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@TipoFact", SqlDbType.VarChar, 10);
                     sqlParameter2.Direction = ParameterDirection.Input;
-                    sqlParameter2.Value = (object)oTipo;
+                    sqlParameter2.Value = oTipo;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     // Obs is capped at 8000 characters; longer messages are truncated by the
                     // parameter size.
                     SqlParameter sqlParameter3 = new SqlParameter("@Obs", SqlDbType.VarChar, 8000);
                     sqlParameter3.Direction = ParameterDirection.Input;
-                    sqlParameter3.Value = (object)LocObs;
+                    sqlParameter3.Value = LocObs;
                     sqlCommand.Parameters.Add(sqlParameter3);
                     sqlCommand.ExecuteNonQuery();
                     num = 1L;
@@ -920,20 +842,20 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@Clv_Factura", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oCLV_FActura;
+                    sqlParameter1.Value = oCLV_FActura;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@Clv_FacturaCFD", SqlDbType.BigInt);
                     sqlParameter2.Direction = ParameterDirection.Input;
-                    sqlParameter2.Value = (object)oClv_FacturaCFD;
+                    sqlParameter2.Value = oClv_FacturaCFD;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     SqlParameter sqlParameter3 = new SqlParameter("@Serie", SqlDbType.VarChar, 5);
                     sqlParameter3.Direction = ParameterDirection.Input;
-                    sqlParameter3.Value = (object)oSerie;
+                    sqlParameter3.Value = oSerie;
                     sqlCommand.Parameters.Add(sqlParameter3);
                     // Type is a single character, so only the first character of oTipo is kept.
                     SqlParameter sqlParameter4 = new SqlParameter("@tipo", SqlDbType.VarChar, 1);
                     sqlParameter4.Direction = ParameterDirection.Input;
-                    sqlParameter4.Value = (object)oTipo;
+                    sqlParameter4.Value = oTipo;
                     sqlCommand.Parameters.Add(sqlParameter4);
                     sqlCommand.ExecuteNonQuery();
                 }
@@ -954,30 +876,26 @@ namespace ZenviRo.functions
             var result = new ResultEntity();
             try
             {
-                var nullable1 = new long?(0L);
                 // Uses this class's own existence check, not the one on grabaFacMaes used by the
                 // other entry points.
-                var nullable2 = this.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Factura, "T");
-                nullable1 = new long?(nullable2.Value);
-                var nullable3 = nullable1;
-                var num = 0L;
-                if (nullable3.GetValueOrDefault() == num & nullable3.HasValue)
+                long idCfd = this.SP_DIMESIEXISTEFACTURADIGITAL(oClv_Factura, "T").Value;
+                if (idCfd == 0)
                 {
-                    result.IdResult = new long?(0L);
+                    result.IdResult = 0;
                     result.Message = "La nota de crédito no se puede enviar ya que no cuenta con folio fiscal";
                     return result;
                 }
                 else
                 {
                     // The id passed is the stamped document id, not the note key.
-                    this.EnviarFactura.EnvioFactura(nullable1);
-                    result.IdResult = new long?(1L);
+                    this.EnviarFactura.EnvioFactura(idCfd);
+                    result.IdResult = 1;
                     result.Message = "La nota de crédito se envió correctamente";
                 }
             }
             catch (Exception ex)
             {
-                result.IdResult = new long?(0L);
+                result.IdResult = 0;
                 // The inner exception's message is returned. Exceptions with no inner exception,
                 // such as those raised directly by EnvioFactura, return their own message.
                 result.Message = (ex.InnerException ?? ex).Message;
@@ -1001,15 +919,15 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@Clv_Factura", SqlDbType.BigInt);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oClv_Factura;
+                    sqlParameter1.Value = oClv_Factura;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@TipoFact", SqlDbType.VarChar, 10);
                     sqlParameter2.Direction = ParameterDirection.Input;
-                    sqlParameter2.Value = (object)oTipoFact;
+                    sqlParameter2.Value = oTipoFact;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     SqlParameter sqlParameter3 = new SqlParameter("@Clv_FacturaCFD", SqlDbType.BigInt);
                     sqlParameter3.Direction = ParameterDirection.Output;
-                    sqlParameter3.Value = (object)0;
+                    sqlParameter3.Value = 0;
                     sqlCommand.Parameters.Add(sqlParameter3);
                     sqlCommand.ExecuteNonQuery();
                     // Zero means no stamped document exists for this key and type. A DBNull output
@@ -1025,7 +943,7 @@ namespace ZenviRo.functions
                     if (sqlConnection != null)
                         sqlConnection.Close();
                 }
-                return new long?(num);
+                return num;
             }
         }
 
@@ -1044,13 +962,13 @@ namespace ZenviRo.functions
                     sqlCommand.Connection = sqlConnection;
                     SqlParameter sqlParameter1 = new SqlParameter("@Id_Regimenfiscal", SqlDbType.VarChar, 50);
                     sqlParameter1.Direction = ParameterDirection.Input;
-                    sqlParameter1.Value = (object)oIdRegime;
+                    sqlParameter1.Value = oIdRegime;
                     sqlCommand.Parameters.Add(sqlParameter1);
                     SqlParameter sqlParameter2 = new SqlParameter("@Descripcion", SqlDbType.VarChar, 250);
                     sqlParameter2.Direction = ParameterDirection.Output;
                     // The initial 0 only seeds the output parameter; the procedure's value
                     // replaces it.
-                    sqlParameter2.Value = (object)0;
+                    sqlParameter2.Value = 0;
                     sqlCommand.Parameters.Add(sqlParameter2);
                     sqlCommand.ExecuteNonQuery();
                     str = sqlParameter2.Value.ToString();
