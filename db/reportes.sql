@@ -1,5 +1,5 @@
--- Tables that only the report table adapters (BrameLix.Reportes, DataSet BrameLixi) or BRL classes written for the
--- gaps name; loaded after bramelix.sql, so IF NOT EXISTS leaves a table it already makes as it is.
+-- Tables that only the report table adapters (BrameLix.Reportes, DataSet BrameLixi) or the BRL classes added beside
+-- the given ones name; loaded after bramelix.sql, so IF NOT EXISTS leaves a table it already makes as it is.
 
 CREATE TABLE IF NOT EXISTS c_UsoCFDI (id_UsoCFDI varchar(10) NOT NULL PRIMARY KEY, descripcion varchar(255));
 CREATE TABLE IF NOT EXISTS c_RegimenFiscal (id_RegimenFiscal varchar(10) NOT NULL PRIMARY KEY, descripcion varchar(255));
