@@ -208,7 +208,7 @@ namespace ZenviRo.functions
 
 
 
-                    var conexion = new DAConexion("HL", "sa", "sa");
+                    var conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
 
 
 

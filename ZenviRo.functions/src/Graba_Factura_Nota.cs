@@ -188,9 +188,9 @@ namespace ZenviRo.functions
 
                     //Generamos la  factura Fiscal y si es no generada,mandar Fatal Error a la pantalla
                     DAConexion DAconexionCFD;
-                    // The library connection is built from fixed arguments rather than from
-                    // ConnectionString.
-                    DAconexionCFD = new DAConexion("HL", "sa", "sa");
+                    // The library connection is built from the HL service and the configured default
+                    // user rather than from ConnectionString.
+                    DAconexionCFD = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
                     CFD CFDServ = new CFD();
 
                     long? ClvUnicaCliente = 0;
