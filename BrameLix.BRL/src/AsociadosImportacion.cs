@@ -142,6 +142,7 @@ namespace BrameLix.BRL
                 {
                     asociado.PrecioLista = "";
                 }
+                LlenarDireccion(asociado, camposLinea);
 
                 if (asociado.Insertar(cnx))
                 {
@@ -153,6 +154,32 @@ namespace BrameLix.BRL
                 }
 
             }
+        }
+
+        // llenar la dirección fiscal del asociado con los campos de la línea
+        private void LlenarDireccion(Asociados asociado, string[] camposLinea)
+        {
+            AsociadosDirecciones direccion = asociado.Direcciones.Find(d => d.IdTipoDireccion == AsociadosDirecciones.TipoDireccion.Fiscal);
+            if (direccion == null)
+            {
+                direccion = new AsociadosDirecciones();
+                direccion.IdTipoDireccion = AsociadosDirecciones.TipoDireccion.Fiscal;
+                asociado.Direcciones.Add(direccion);
+            }
+            direccion.Calle = camposLinea[POS_CALLE];
+            direccion.NumeroExterior = camposLinea[POS_NUM_EXTERIOR];
+            direccion.NumeroInterior = camposLinea[POS_NUM_INTERIOR];
+            direccion.EntreCalles = camposLinea[POS_ENTRE_CALLES];
+            direccion.Colonia = camposLinea[POS_COLONIA];
+            direccion.Localidad = camposLinea[POS_LOCALIDAD];
+            direccion.Referencia = camposLinea[POS_REFERENCIA];
+            direccion.Municipio = camposLinea[POS_MUNICIPIO];
+            direccion.Estado = camposLinea[POS_ENTIDAD];
+            direccion.Pais = camposLinea[POS_PAIS];
+            direccion.CodigoPostal = camposLinea[POS_CODIGO_POSTAL];
+            direccion.Telefono = camposLinea[POS_TELEFONO];
+            direccion.Fax = camposLinea[POS_FAX];
+            direccion.EMail = camposLinea[POS_EMAIL];
         }
 
         // obtener el asociado de un RFC
@@ -193,6 +220,7 @@ namespace BrameLix.BRL
                 // The existing row is loaded first so that the fields the file does not provide
                 // keep their stored values on Modificar.
                 asociado.Consultar(cnx);
+                LlenarDireccion(asociado, camposLinea);
 
                 asociado.IdTipoAsociado = (Asociados.TipoAsociado)int.Parse(camposLinea[POS_TIPO_ASOCIADO]);
                 asociado.RazonSocial = camposLinea[POS_RAZON_SOCIAL];

@@ -216,7 +216,7 @@ namespace BrameLix.BRL
 
             if (!Validar(cnx, TipoAfectacionBD.daUpdate))
             {
-                error = true;
+                return false;
             }
             try
             {

@@ -79,6 +79,8 @@ namespace BrameLix.Tests
                 AsociadosUsuarios sinUsuario = new AsociadosUsuarios { IdAsociado = cliente.IdAsociado, IdUsuario = "999999", IdUsuarioLogin = usuario.IdUsuarioLogin };
                 Assert.False(sinUsuario.Modificar(cnx));
                 Assert.Equal("No existe el IdUsuario: 999999 en la tabla de usuarios. ", sinUsuario.MensajesSistema.UltimoMensaje());
+                Assert.False(new AsociadosUsuarios { IdAsociado = cliente.IdAsociado, IdUsuario = "1", IdUsuarioLogin = "999999" }.Modificar(cnx));
+                Assert.Equal(usuario.IdUsuarioLogin, BD.Valor("select id_usuario_login from asociados_usuarios where id_asociado = " + cliente.IdAsociado));
 
                 AsociadosArchivos huerfano = new AsociadosArchivos { IdAsociado = "999999", ArchivoCER = new byte[] { 1 } };
                 Assert.False(huerfano.Insertar(cnx));
@@ -107,6 +109,7 @@ namespace BrameLix.Tests
             Assert.Equal("BRL Nombre nuevo", BD.Valor("select razon_social from asociados where rfc = 'IMP850101AB1'"));
             string reporte = File.ReadAllText(importacion.ReporteResultados);
             Assert.Contains("- 001 registros fueron procesados satisfactoriamente.", reporte);
+            Assert.Equal("Juárez|Puebla|72000", BD.Valor("select concat(calle, '|', estado, '|', codigo_postal) from asociados_direcciones d join asociados a on a.id_asociado = d.id_asociado where a.rfc = 'IMP850101AB1'"));
             Assert.Contains("El Número de campos no corresponde", reporte);
             File.Delete(importacion.ReporteResultados);
         }
