@@ -250,7 +250,7 @@ namespace BrameLix.BRL
                 // the new rows are inserted.
                 cmd = " delete   usuarios_sucursales where    id_usuario    = " + DAUtileriasSQL.NumeroParaSQL(idUsuario);
                 cnx.ExecuteNonQuery(cmd);
-                cmd = " delete from     usuarios_contratos where    id_usuario = " + DAUtileriasSQL.NumeroParaSQL(idUsuario);
+                cmd = " delete from     usuarios_companias where    id_usuario = " + DAUtileriasSQL.NumeroParaSQL(idUsuario);
                 cnx.DbCommand.CommandText = cmd;
                 cnx.DbCommand.ExecuteNonQuery();
                 foreach (UsuariosCompanias usuariosComp in listaUsuariosCompanias)

@@ -85,6 +85,8 @@ namespace BrameLix.Tests
                 UsuariosCompanias otra = new UsuariosCompanias { IdUsuario = id, IdCompania = "999999" };
                 Assert.False(otra.Insertar(cnx));
                 Assert.Equal("Id Compañía no existe en la tabla de Compañías", otra.MensajesSistema.UltimoMensaje());
+                Assert.True(new ContratoCompanias().AplicarMasivo(cnx, id, new List<UsuariosCompanias>()));
+                Assert.Equal(0, BD.Cuenta("usuarios_companias", "id_usuario = " + id));
             }
         }
 
