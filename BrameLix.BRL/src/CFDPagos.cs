@@ -1127,7 +1127,7 @@ namespace BrameLix.BRL
         {
             bool error = true;
 
-            cnx.BeginTransaction();
+            bool transaccion = cnx.BeginTransaction();
 
             string query =
                 " execute sp_ActualizarCancelacion  " +
@@ -1143,13 +1143,13 @@ namespace BrameLix.BRL
             {
                 cnx.ExecuteNonQuery(query);
 
-                cnx.CommitTransaction();
+                if (transaccion) cnx.CommitTransaction();
             }
             catch (Exception ex)
             {
                 mensajesSistema.RegistrarMensaje(ex.Message);
 
-                cnx.RollbackTransaction();
+                if (transaccion) cnx.RollbackTransaction();
                 error = false;
             }
 

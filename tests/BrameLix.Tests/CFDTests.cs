@@ -308,6 +308,10 @@ namespace BrameLix.Tests
                 Sql(cnx, "insert into cfd_pagos (id_cfd, id_pago, monto, saldo_anterior, saldo_nuevo, esta_cancelado, id_usr, f_r, f_m) values (@id, 1, 100, 348, 248, 0, 1, @f, @f)",
                     "id", Timbrada, "f", DateTime.Now);
                 CFDPagos pago = new CFDPagos { IdCFD = Timbrada.ToString(), IdPago = "1", MontoPago = "100", SaldoAnterior = "348", SaldoNuevo = "248", Descripcion = "Pago duplicado" };
+                cnx.BeginTransaction();
+                Assert.True(pago.Cancelar(cnx), pago.MensajesSistema.ObtenerStringMensajes());
+                cnx.RollbackTransaction();
+                Assert.Equal(248m, decimal.Parse(BD.Valor("select saldo_pendiente from cfd where id_cfd = " + Timbrada)));
                 Assert.True(pago.Cancelar(cnx), pago.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(348m, decimal.Parse(BD.Valor("select saldo_pendiente from cfd where id_cfd = " + Timbrada)));
                 Assert.Equal("1", BD.Valor("select esta_cancelado from cfd_pagos where id_cfd = " + Timbrada));
