@@ -146,11 +146,9 @@ namespace BrameLix.BRL
                             campos[22].TrimEnd()//      retener_isr
                              );
                         // Lines are grouped by folio in the order each folio first appears.
-                        // Untrimmed text is stored here while the table holds TrimEnd values, so
-                        // trailing spaces make the Select below miss those rows.
-                        if (!FoliosRemisiones.Contains(campos[1]))
+                        if (!FoliosRemisiones.Contains(campos[1].TrimEnd()))
                         {
-                            FoliosRemisiones.Add(campos[1]);                            
+                            FoliosRemisiones.Add(campos[1].TrimEnd());                            
                         }
                     }
                     catch (Exception e)
@@ -168,10 +166,7 @@ namespace BrameLix.BRL
 
                 for (int i = 0; i < FoliosRemisiones.Count; i++)
                 {
-                    // The folio is placed without quotes into a DataTable expression, so it is
-                    // parsed as a number or an expression. A non-numeric folio throws here and
-                    // rolls back the whole import.
-                    ResultadosFoliosRemisiones = data.Select("Folio = " + FoliosRemisiones[i]);
+                    ResultadosFoliosRemisiones = data.Select("Folio = '" + FoliosRemisiones[i].Replace("'", "''") + "'");
                     remision = new Remisiones();
                     // The sums are reset for every folio, so a note's totals are those of its own lines.
                     Total = 0;
