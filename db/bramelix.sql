@@ -135,7 +135,8 @@ CREATE TABLE cfd_emisor (id_cfd int NOT NULL PRIMARY KEY, rfc varchar(20), nombr
 CREATE TABLE cfd_receptor (id_cfd int NOT NULL PRIMARY KEY, rfc varchar(20), nombre varchar(255),
   calle varchar(255), numero_exterior varchar(50), numero_interior varchar(50), colonia varchar(255), localidad varchar(255),
   referencia varchar(255), municipio varchar(255), estado varchar(255), pais varchar(255), codigo_postal varchar(20),
-  regimen_fiscal varchar(50), UsoCFDI varchar(10), id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL);
+  regimen_fiscal varchar(50), UsoCFDI varchar(10), residencia_fiscal varchar(50), num_reg_tributario varchar(50),
+  id_usr int NOT NULL, f_r datetime(3) NOT NULL, f_m datetime(3) NOT NULL);
 CREATE TABLE cfd_direcciones_entrega (id_cfd int NOT NULL PRIMARY KEY,
   calle varchar(255), numero_exterior varchar(50), numero_interior varchar(50), colonia varchar(255), localidad varchar(255),
   referencia varchar(255), municipio varchar(255), estado varchar(255), pais varchar(255), codigo_postal varchar(20),

@@ -242,6 +242,8 @@ namespace BrameLix.BRL
                 "            codigo_postal," +
                 "            regimen_fiscal," +
                 "            UsoCFDI," +
+                "            residencia_fiscal," +
+                "            num_reg_tributario," +
                 "            id_usr," +
                 "            f_r," +
                 "            f_m) values(" +
@@ -261,6 +263,8 @@ namespace BrameLix.BRL
                 "        " + DAUtileriasSQL.CadenaParaSQL(CodigoPostal) + "," +
                 "        " + DAUtileriasSQL.CadenaParaSQL(RegimenFiscal) + "," +
                 "        " + DAUtileriasSQL.CadenaParaSQL(UsoCFDI) + "," +
+                "        " + DAUtileriasSQL.CadenaParaSQL(ResidenciaFiscal) + "," +
+                "        " + DAUtileriasSQL.CadenaParaSQL(NumRegTrib) + "," +
                 "        " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) + "," +
                 "        " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) + "," +
                 "        " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) + ")";
@@ -305,6 +309,8 @@ namespace BrameLix.BRL
                     "           codigo_postal    = " + DAUtileriasSQL.CadenaParaSQL(CodigoPostal) + "," +
                     "           regimen_fiscal   = " + DAUtileriasSQL.CadenaParaSQL(RegimenFiscal) + "," +
                     "           UsoCFDI          = " + DAUtileriasSQL.CadenaParaSQL(UsoCFDI) + "," +
+                    "           residencia_fiscal = " + DAUtileriasSQL.CadenaParaSQL(ResidenciaFiscal) + "," +
+                    "           num_reg_tributario = " + DAUtileriasSQL.CadenaParaSQL(NumRegTrib) + "," +
                     "           id_usr           = " + DAUtileriasSQL.NumeroParaSQL(cnx.IdUsuario) + "," +
                     "          f_m              = " + DAUtileriasSQL.FechaHoraParaSQL(DateTime.Now) + " where" +
                     "           id_cfd           = " + DAUtileriasSQL.NumeroParaSQL(IdCFD);
@@ -380,6 +386,8 @@ namespace BrameLix.BRL
                     registro.CodigoPostal = registroTemp["codigo_postal"].ToString();
                     registro.RegimenFiscal = registroTemp["regimen_fiscal"].ToString();
                     registro.UsoCFDI = registroTemp["UsoCFDI"].ToString();
+                    registro.ResidenciaFiscal = registroTemp["residencia_fiscal"].ToString();
+                    registro.NumRegTrib = registroTemp["num_reg_tributario"].ToString();
                     registro.IdUsr = registroTemp["id_usr"].ToString();
                     // A DBNull in f_r or f_m makes the cast throw. The exception is caught, and
                     // the method returns false with some fields already overwritten.
