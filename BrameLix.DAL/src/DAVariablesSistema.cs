@@ -23,5 +23,7 @@ namespace BrameLix.DAL
 		public static string RutaArchivosReportesMensuales { get { return ConfigurationManager.AppSettings["RutaArchivosReportesMensuales"]; } }
 		public static string SincronizarCertificadosPorInternet { get { return ConfigurationManager.AppSettings["SincronizarCertificadosPorInternet"]; } }
 		public static string SincronizarFoliosPorInternet { get { return ConfigurationManager.AppSettings["SincronizarFoliosPorInternet"]; } }
+		public static string UsuarioDefault { get { return ConfigurationManager.AppSettings["UsuarioDefault"]; } }
+		public static string ClaveAccesoDefault { get { return ConfigurationManager.AppSettings["ClaveAccesoDefault"]; } }
 	}
 }

@@ -26,7 +26,7 @@ namespace ZenviRo.functions
                 string formatJSON = "";
                 string versionCFD = "";
 
-                DAConexion Conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                DAConexion Conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                 DAUtileriasSQL Utileria = new DAUtileriasSQL();
                 CFD Factura = new CFD();
                 string vRuta = "";

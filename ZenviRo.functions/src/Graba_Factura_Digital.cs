@@ -198,7 +198,7 @@ namespace ZenviRo.functions
                     LongClvFisCal = (long)ReturneBusFacFiscal;
                     // The same DAConexion is used for emitter and receptor lookup, for Insertar,
                     // and for the returned IdCFD, so all of them act on one BrameLix connection.
-                    DAConexion conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    DAConexion conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                     cFD = new CFD();
                     cFD.Inicializar();
                     cFD.TipoCFD = CFD.TiposCFD.Factura;
@@ -595,7 +595,7 @@ namespace ZenviRo.functions
                 return result;
             }
 
-            var conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+            var conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
             DAUtileriasSQL u = new DAUtileriasSQL();
             CFD locCFD = new CFD();
 

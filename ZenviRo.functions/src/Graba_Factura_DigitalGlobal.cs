@@ -243,7 +243,7 @@ namespace ZenviRo.functions
                 // BusFacFiscalOledb always returns a plain long, so this cast cannot fail. When no
                 // receiver row is found, the value is 0.
                 Loc1Persona = (long)LocPersona;
-                DAConexion conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                DAConexion conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
 
                 cFD = new BrameLix.BRL.CFD();
                 cFD.Inicializar();

@@ -184,7 +184,7 @@ namespace ZenviRo.functions
                     // The receiver is prepared from the fiscal-data id returned by
                     // BusFacFiscalMaestro.
                     lidCliente = (long)ident;
-                    BrameLix.DAL.DAConexion objConexion = new BrameLix.DAL.DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    BrameLix.DAL.DAConexion objConexion = new BrameLix.DAL.DAConexion("HL", BrameLix.DAL.DAVariablesSistema.UsuarioDefault, BrameLix.DAL.DAVariablesSistema.ClaveAccesoDefault);
 
                     CFD = new BrameLix.BRL.CFD();
                     CFD.Inicializar();

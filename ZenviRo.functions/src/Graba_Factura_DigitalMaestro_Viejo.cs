@@ -195,7 +195,7 @@ namespace ZenviRo.functions
                     CFD ComprobanteFiscalDigital = new CFD();
                     Int64 LocClave = 0;
                     LocClave = (long)Ident;
-                    DAConexion ConexionCFD = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    DAConexion ConexionCFD = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                     ComprobanteFiscalDigital = new CFD();
                     ComprobanteFiscalDigital.Inicializar();
                     ComprobanteFiscalDigital.TipoCFD = BrameLix.BRL.CFD.TiposCFD.Factura;

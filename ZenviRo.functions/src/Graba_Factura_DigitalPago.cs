@@ -91,7 +91,7 @@ namespace ZenviRo.functions
                     // receiver below, not oClv_Factura.
                     locClv_Pago = oIden.Value;
 
-                    DAConexion conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    DAConexion conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                     try
                     {
                         objComprobanteFiscal = new CFD();
@@ -851,7 +851,7 @@ namespace ZenviRo.functions
             }
             else
             {
-                DAConexion conexion = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                DAConexion conexion = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                 DAUtileriasSQL utilerias = new DAUtileriasSQL();
                 CFD comprobanteFiscal = new CFD();
                 comprobanteFiscal.IdCFD = ID_CFD.ToString();

@@ -190,7 +190,7 @@ namespace ZenviRo.functions
                     DAConexion DAconexionCFD;
                     // The library connection is built from the HL service and the configured default
                     // user rather than from ConnectionString.
-                    DAconexionCFD = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    DAconexionCFD = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                     CFD CFDServ = new CFD();
 
                     long? ClvUnicaCliente = 0;

@@ -3,7 +3,6 @@ using BrameLix.DAL;
 using softv.Entities;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
@@ -160,7 +159,7 @@ namespace ZenviRo.functions
                     // Fills the Glo* fields used below; they are reset to empty first, so a failed
                     // lookup never leaves values from a previous note.
                     this.Usp_Ed_DameDatosFacDigNotaMaestro(oClv_Nota.Value, long.Parse(this.locID_Compania_Mizart));
-                    DAConexion dbConnection = new DAConexion("HL", ConfigurationManager.AppSettings["UsuarioDefault"], ConfigurationManager.AppSettings["ClaveAccesoDefault"]);
+                    DAConexion dbConnection = new DAConexion("HL", DAVariablesSistema.UsuarioDefault, DAVariablesSistema.ClaveAccesoDefault);
                     CFD cfd = new CFD();
                     cfd.Inicializar();
                     cfd.TipoCFD = CFD.TiposCFD.CFDI;
