@@ -424,7 +424,7 @@ namespace BrameLix.BRL
                      this.registro.FR                       = (DateTime) dr["f_r"];
                      this.registro.FM                       = (DateTime) dr["f_m"];                                                                                                  
                 }
-                return true;
+                return dt.Rows.Count > 0;
             }
             catch (Exception e)
             {

@@ -70,6 +70,7 @@ namespace BrameLix.Tests
                 SucursalesArchivos otra = new SucursalesArchivos { IdCompania = Cia.ToString(), IdSucursal = "7" };
                 Assert.False(otra.Insertar(cnx));
                 Assert.Equal("El valor de Id Compañía + Id Sucursal debe existir en la tabla Sucursales", otra.MensajesSistema.UltimoMensaje());
+                Assert.False(otra.Consultar(cnx));
                 Assert.Equal(1, BD.Cuenta("sucursales_archivos", "id_compania = " + Cia));
             }
         }
