@@ -317,11 +317,10 @@ namespace BrameLix.BRL
             {
                 //Verificar si el Sello contiene mas de 8 digitos, SUBSTR los 8 ultimos digitos
                 string[] strTotalSplit = new string[2];
-                // Total must contain a '.'. Without one, strTotalSplit[1] throws before the try
-                // block, and the exception leaves this method because no handler covers it here.
+                // A total without a '.' gets "000000" as its decimal part, as in ModificarQR.
                 strTotalSplit = Total.Split(new char[] { '.' });
                 string parteEnt = strTotalSplit[0];
-                string parteDec = strTotalSplit[1];
+                string parteDec = strTotalSplit.Length > 1 ? strTotalSplit[1] : "";
                 // Pads the total to 18 integer and 6 decimal digits. For example, "1234.5" becomes
                 // "000000000000001234.500000". The padded value is written back to Total, so a
                 // second pass pads an already padded string.
@@ -1240,9 +1239,8 @@ namespace BrameLix.BRL
 
                     ObtenerCodigoBidimensional(paramQR);
                     // Stores the recovered stamp with the same padded total and QR rules as the
-                    // other paths.
-                    Insertar(cnx, false);
-                    retorno = false;
+                    // other paths; a failed insert is reported as a failure.
+                    retorno = !Insertar(cnx, false);
                 }
                 else
                 {

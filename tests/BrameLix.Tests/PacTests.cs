@@ -120,6 +120,18 @@ namespace BrameLix.Tests
                 Assert.False(reintento.ReintentoElvovia(cnx, false), reintento.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal(timbre.UUID, reintento.UUID);
                 Assert.Equal(timbre.SelloSAT, BD.Valor("select sello_sat from cfd_datos_timbre where id_cfd = 9502"));
+                // Un segundo reintento no puede guardar otra vez el timbre, y lo informa.
+                Assert.True(reintento.ReintentoElvovia(cnx, false));
+
+                // Un timbre con total entero se guarda con el QR de "116.000000".
+                CFDTimbre entero = Timbre(9504, folio);
+                entero.Total = "116";
+                entero.UUID = timbre.UUID;
+                entero.SelloSAT = timbre.SelloSAT;
+                entero.FechaTimbrado = DateTime.Now;
+                entero.Version = "1.1";
+                Assert.True(entero.Insertar(cnx, false), entero.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("000000000000000116.000000", entero.Total);
 
                 CFDTimbre sinTimbre = Timbre(9503, folio);
                 sinTimbre.RefID = "PAC-NO-EXISTE";
