@@ -123,10 +123,11 @@ namespace BrameLix.BRL
                 Inicializar();
             }
             /// <summary>
-            /// Seguros is not cleared here, so policies from a previous use stay in the list.
+            /// Also empties Seguros, so a new vehicle does not carry the policies of the previous one.
             /// </summary>
             public void Inicializar()
             {
+                this.Seguros.Clear();
                 this.IdAutotransporte = "";
                 this.PermisoSCT = "";
                 this.NumeroPermisoSCT = "";
@@ -285,6 +286,10 @@ namespace BrameLix.BRL
                     }
                     catch (Exception excep)
                     {
+                        if (lTransaccion)
+                        {
+                            cnx.RollbackTransaction();
+                        }
                         mensajesSistema.RegistrarMensaje(excep.Message);
                         return false;
                     }
@@ -424,7 +429,7 @@ namespace BrameLix.BRL
                         datosSeg.IdSeguro = IdSegRC;
                         if (!datosSeg.Borrar(cnx))
                         {
-                            return false;
+                            throw new Exception("No se pudo borrar la información del Seguro: " + datosSeg.MensajesSistema.UltimoMensaje());
                         }
                     }
                     if (IdSegMA != "")
@@ -432,7 +437,7 @@ namespace BrameLix.BRL
                         datosSeg.IdSeguro = IdSegMA;
                         if (!datosSeg.Borrar(cnx))
                         {
-                            return false;
+                            throw new Exception("No se pudo borrar la información del Seguro: " + datosSeg.MensajesSistema.UltimoMensaje());
                         }
                     }
                     if (IdSegCa != "")
@@ -440,7 +445,7 @@ namespace BrameLix.BRL
                         datosSeg.IdSeguro = IdSegCa;
                         if (!datosSeg.Borrar(cnx))
                         {
-                            return false;
+                            throw new Exception("No se pudo borrar la información del Seguro: " + datosSeg.MensajesSistema.UltimoMensaje());
                         }
                     }
                     if (lTransaccion)
@@ -486,11 +491,11 @@ namespace BrameLix.BRL
                 // filtros en caso de ser elegidos
                 if(permiso != String.Empty)
                 {
-                    cmdSQL = cmdSQL + " where t1.PermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(permiso);
+                    cmdSQL = cmdSQL + (cmdSQL.Contains(" where ") ? " and " : " where ") + "t1.PermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(permiso);
                 }
                 if(numpermiso != String.Empty)
                 {
-                    cmdSQL = cmdSQL + " and   t1.NumeroPermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(numpermiso);
+                    cmdSQL = cmdSQL + (cmdSQL.Contains(" where ") ? " and " : " where ") + "t1.NumeroPermisoSCT = " + DAUtileriasSQL.CadenaParaSQL(numpermiso);
                 }
                 // Ordering by id then permit keeps the collection in a stable order.
                 cmdSQL += " order by id_Autotransporte, PermisoSCT , NumeroPermisoSCT";

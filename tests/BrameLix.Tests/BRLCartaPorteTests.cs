@@ -51,10 +51,17 @@ namespace BrameLix.Tests
                 Assert.True(seguro.Consultar(cnx), seguro.MensajesSistema.ObtenerStringMensajes());
                 Assert.Equal("RC-1", seguro.Registros.Single().Poliza);
                 Assert.Equal("ABC1234", new AutotransportesSelector().ObtenerLista(cnx, camion.IdAutotransporte).Single().Placa);
+                // Búsqueda por permiso con un vehículo ya cargado, y sólo por número de permiso.
+                Assert.True(new Autotransportes { IdAutotransporte = camion.IdAutotransporte }.ConsultarPorPermYNum(cnx, "TPAF01", "BRL-0001"));
+                Assert.True(new Autotransportes().ConsultarPorPermYNum(cnx, "", "BRL-0001"));
 
                 Autotransportes repetido = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0002", Clave = "BRL-T1", Placa = "XYZ9876", Año = "2021", Habilitado = "1" };
                 Assert.False(repetido.Insertar(cnx));
                 Assert.Equal("Ya se registró un Autotransporte con la clave BRL-T1 y Numero Permiso SCT ", repetido.MensajesSistema.UltimoMensaje());
+                // Un id ya usado: el vehículo no se guarda, sus pólizas se deshacen y la conexión sigue libre.
+                Autotransportes mismoId = new Autotransportes { IdAutotransporte = camion.IdAutotransporte, PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0005", Clave = "BRL-T5", Placa = "XYZ0005", Año = "2021", Habilitado = "1" };
+                mismoId.Seguros.Add(new AutotransporteSeguros { IdTipoSeguro = AutotransporteSeguros.TipoSeguro.RespCivil, Aseguradora = "BRL Seguros", Poliza = "RC-5", PrimaSeguro = "100" });
+                Assert.False(mismoId.Insertar(cnx));
 
                 // Cambios al mismo vehículo, con su clave y con otro permiso y clave; la clave de otro vehículo se rechaza.
                 camion.Placa = "ABC9999";
@@ -65,12 +72,22 @@ namespace BrameLix.Tests
                 Assert.Equal("ABC9999|BRL-0003", BD.Valor("select concat(Placa, '|', NumeroPermisoSCT) from c_AutoTransporte where Clave = 'BRL-T3'"));
                 Autotransportes otro = new Autotransportes { PermisoSCT = "TPAF01", NumeroPermisoSCT = "BRL-0004", Clave = "BRL-T4", Placa = "XYZ9876", Año = "2021", Habilitado = "1" };
                 Assert.True(otro.Insertar(cnx), otro.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal(1, BD.Cuenta("c_AutoTransporte", "Clave = 'BRL-T4'"));
                 camion.Clave = "BRL-T4";
                 Assert.False(camion.Modificar(cnx));
                 Assert.Equal("Ya se registró un Autotransporte con la clave BRL-T4 y Numero Permiso SCT ", camion.MensajesSistema.UltimoMensaje());
                 AutotransporteSeguros inexistente = new AutotransporteSeguros { IdSeguro = "999999" };
                 Assert.False(inexistente.Consultar(cnx));
                 Assert.Equal("No se encontraron registros para el IdSeguro 999999", inexistente.MensajesSistema.UltimoMensaje());
+
+                // Tras Inicializar, el vehículo nuevo no lleva las pólizas del anterior.
+                camion.Inicializar();
+                camion.PermisoSCT = "TPAF01";
+                camion.NumeroPermisoSCT = "BRL-0006";
+                camion.Clave = "BRL-T6";
+                camion.Placa = "XYZ0006";
+                Assert.True(camion.Insertar(cnx), camion.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("", BD.Valor("select idSegRC from c_AutoTransporte where Clave = 'BRL-T6'"));
             }
         }
 
