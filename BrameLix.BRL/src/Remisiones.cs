@@ -1660,7 +1660,7 @@ where        t1.clave_unica = " + DAUtileriasSQL.CadenaParaSQL(ClaveUnica);
                 oCFD.Meses = Meses;
                 oCFD.Anio = Anio;
 
-                String vPAC = DAUtileriasSQL.ObtenerParametro(cnx, oCFD.IdCompania, oCFD.IdSucursal, "PAC");
+                String vPAC = DAUtileriasSQL.ObtenerParametro(cnx, cCompania, cSucursal, "PAC");
                
                 // The PAC parameter only has to be numeric here. A non-numeric or missing value
                 // aborts the whole build.
@@ -1673,7 +1673,7 @@ where        t1.clave_unica = " + DAUtileriasSQL.CadenaParaSQL(ClaveUnica);
                     throw new Exception("El Valor del Parametro PAC debe ser numerico");
                 }
 
-                String VersionDefault = DAUtileriasSQL.ObtenerParametro(cnx, oCFD.IdCompania, oCFD.IdSucursal, "VersionDefaultCFD");
+                String VersionDefault = DAUtileriasSQL.ObtenerParametro(cnx, cCompania, cSucursal, "VersionDefaultCFD");
                
                 // VersionDefaultCFD selects the CFD version: 2 gives "2.2" and 3 gives "3.3". Any
                 // other number throws, and so does a non-numeric value, through int.Parse.

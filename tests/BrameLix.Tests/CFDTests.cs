@@ -67,7 +67,7 @@ namespace BrameLix.Tests
                 foreach (string t in new[] { "remisiones_conceptos", "remisiones_emisor", "remisiones_receptor", "remisiones_direcciones_entrega",
                     "remisiones_impuestos", "remisiones_impuestos_traslados", "remisiones_cambios" })
                     Sql(cnx, "delete from " + t + " where id_remision in (select id_remision from remisiones where id_compania = @c)", "c", Cia);
-                foreach (string t in new[] { "cfd", "remisiones", "companias", "companias_archivos", "sucursales" })
+                foreach (string t in new[] { "cfd", "remisiones", "companias", "companias_archivos", "sucursales", "parametros" })
                     Sql(cnx, "delete from " + t + " where id_compania = @c", "c", Cia);
                 Sql(cnx, "delete from asociados where id_asociado = @a", "a", Aso);
                 Sql(cnx, "delete from asociados_direcciones where id_asociado = @a", "a", Aso);
@@ -428,6 +428,11 @@ namespace BrameLix.Tests
                 Assert.Contains("|53102700|2|H87|Pieza|Uniforme talla 10|100.00|200.00|200.00|002|Tasa|0.160000|32.00|", cfd.Registro.CadenaOriginal);
                 Assert.Equal(0, BD.Cuenta("cfd", "id_compania = " + Cia));
                 Assert.Equal(0, BD.Cuenta("remisiones", "esta_facturado = 1 and id_remision = " + remision.IdRemision));
+
+                // La versión sale de los parámetros de la compañía de las notas.
+                Sql(cnx, "insert into parametros (id_compania, id_sucursal, parametro, valor, id_usr, f_r, f_m) values (@c, 0, 'VersionDefaultCFD', '2', 1, @f, @f)", "c", Cia, "f", DateTime.Now);
+                Assert.True(nota.GeneraCFD(cnx, new List<Remisiones> { nota }, "1", "", Aso.ToString(), out cfd, default(TiposFacturacion)), nota.MensajesSistema.ObtenerStringMensajes());
+                Assert.Equal("2.2", cfd.Version);
             }
         }
     }
