@@ -1382,8 +1382,6 @@ namespace BrameLix.BRL
                     cadenaOriginal = cadenaOriginal + xmlAttr.Value + "|";
 
 
-                    // ImpPagado is written to the XML only. Nothing is appended to cadenaOriginal
-                    // for this attribute.
                     xmlAttr = xmlCFDi.CreateAttribute("ImpPagado");
 
                     if (pay.MonedaDR == this.idMoneda)
@@ -1407,6 +1405,7 @@ namespace BrameLix.BRL
                     }
                     
                     root.Attributes.Append(xmlAttr);
+                    cadenaOriginal = cadenaOriginal + xmlAttr.Value + "|";
 
                     xmlAttr = xmlCFDi.CreateAttribute("ImpSaldoInsoluto");
                     xmlAttr.Value = FormatearDatoParaCFD(pay.SaldoNuevo);
@@ -2116,21 +2115,25 @@ namespace BrameLix.BRL
                                 tFIEPSD = pImp.TipoFactorDR;
                                 TasaIEPSD = pImp.TasaOCuotaDR;
 
-                                if (pay.MonedaDR == this.idMoneda)
+                                // Exempt entries carry no amount, as in the DoctoRelacionado section.
+                                if (pImp.TImpPorcentaje != "Exento")
                                 {
-                                    ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + Decimal.Parse(pImp.ImporteDR)).ToString();
-                                }
-                                else
-                                {
-                                    if (Decimal.Parse(TasaMonto) < 1)
+                                    if (pay.MonedaDR == this.idMoneda)
                                     {
-                                        // Unlike the other buckets, this amount is converted
-                                        // without rounding ImporteDR to 6 places first.
-                                        ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + (Decimal.Parse(pImp.ImporteDR) / Decimal.Parse(TasaMonto))).ToString();
+                                        ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + Decimal.Parse(pImp.ImporteDR)).ToString();
                                     }
                                     else
                                     {
-                                        ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + (Decimal.Parse(pImp.ImporteDR) * Decimal.Parse(TasaMonto))).ToString();
+                                        if (Decimal.Parse(TasaMonto) < 1)
+                                        {
+                                            // Unlike the other buckets, this amount is converted
+                                            // without rounding ImporteDR to 6 places first.
+                                            ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + (Decimal.Parse(pImp.ImporteDR) / Decimal.Parse(TasaMonto))).ToString();
+                                        }
+                                        else
+                                        {
+                                            ImportePIEPSD = (Decimal.Parse(ImportePIEPSD) + (Decimal.Parse(pImp.ImporteDR) * Decimal.Parse(TasaMonto))).ToString();
+                                        }
                                     }
                                 }
 
@@ -2354,9 +2357,9 @@ namespace BrameLix.BRL
 
                         if (tIEPSD == "003")
                         {
-                            // This block is gated on the last seen rate being positive, not on the
-                            // accumulated base.
-                            if (Decimal.Parse(TasaIEPSD) > 0)
+                            // Gated on the accumulated base, as the IVA blocks are, so an exempt
+                            // last entry without a rate still yields its TrasladoP.
+                            if (Decimal.Parse(TasaIEPS) > 0)
                             {
                                 root = (XmlElement)root.AppendChild(xmlCFDi.CreateElement("pago20" ,"TrasladoP", pagoNS));
                                 xmlAttr = xmlCFDi.CreateAttribute("BaseP");

@@ -330,6 +330,19 @@ namespace BrameLix.Tests
             }
         }
 
+        [Fact]
+        public void ComplementoDePagoConIEPSExentoSinTasaNiImporte()
+        {
+            CFDPagos pago = new CFDPagos { TipoPago = "01", idMoneda = "MXN", TipoCambio = "1", FechaTransaccion = DateTime.Now, Version = "2.0", MontoPago = "100.00" };
+            CFDPagosComplemento docto = new CFDPagosComplemento { IdDocumento = Uuid, MonedaDR = "MXN", TipoCambioDR = "1", SaldoAnterior = "100.00", SaldoNuevo = "0.00",
+                MontoPagoDR = "100.00", NumParcialidad = "1", ObjetoImpDR = "02" };
+            docto.PImp.Add(new CFDPagosComplementoImpuestos { TImp = "Traslado", ImpuestoDR = "003", TipoFactorDR = "Exento", TImpPorcentaje = "Exento", BaseDR = "100.00", TasaOCuotaDR = "", ImporteDR = "" });
+            pago.DoctoRel.Add(docto);
+
+            System.Xml.XmlElement traslado = (System.Xml.XmlElement)pago.ObtenerXMLCFDi().GetElementsByTagName("pago20:TrasladoP")[0];
+            Assert.Equal("100.000000|003|Exento|", traslado.GetAttribute("BaseP") + "|" + traslado.GetAttribute("ImpuestoP") + "|" + traslado.GetAttribute("TipoFactorP") + "|" + traslado.GetAttribute("TasaOCuotaP"));
+        }
+
         private static Remisiones Remision(DAConexion cnx)
         {
             Remisiones remision = new Remisiones { EstaCancelado = "0", GeneroNotaCredito = "0", EstaFacturado = "0", FechaRemision = DateTime.Now, IdEstatus = "951",
