@@ -166,7 +166,7 @@ namespace BrameLix.BRL
 
                 for (int i = 0; i < FoliosRemisiones.Count; i++)
                 {
-                    ResultadosFoliosRemisiones = data.Select("Folio = '" + FoliosRemisiones[i].Replace("'", "''") + "'");
+                    ResultadosFoliosRemisiones = data.Select("Folio = " + DAUtileriasSQL.CadenaParaSQL(FoliosRemisiones[i]));
                     remision = new Remisiones();
                     // The sums are reset for every folio, so a note's totals are those of its own lines.
                     Total = 0;
